@@ -1,0 +1,164 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Xml;
+
+using CamScan;
+
+namespace Scan.UserControls
+{
+    /// <summary>
+    /// uProgremSet.xaml 的交互逻辑
+    /// </summary>
+    public partial class uProgremSet : Window
+    {
+        private int _curSelect;
+        /// <summary>
+        /// These properties forward to the tab controls, so setting one replaces the object shown
+        /// by that tab.
+        /// </summary>
+        public DevInfo DVI
+        {
+            get { return u_DevSet.DVI; }
+            set { u_DevSet.DVI = value; }
+        }
+        public SaveInfo SI
+        {
+            get { return u_SaveSet.SI; }
+            set { u_SaveSet.SI = value; }
+        }
+        public ImgProInfo IPI
+        {
+            get { return u_ImgProSet.IPI; }
+            set { u_ImgProSet.IPI = value; }
+        }
+        public MergerInfo MI
+        {
+            get { return u_MergeSet.MI; }
+            set { u_MergeSet.MI = value; }
+        }
+
+        public int CurSelect
+        {
+            get { return this._curSelect; }
+            set { this._curSelect = value; }
+        }
+
+        public uProgremSet()
+        {
+            InitializeComponent();
+            this.exitButton.Click += (a, b) => Close();            
+            // DragMove needs the left button to be down, which holds inside this handler.
+            this.window_load.MouseLeftButtonDown += (a, b) => DragMove();
+            this.GoAhead_button.Click += (a, b) => { this.tabControl_switch.SelectedIndex--;  };
+            this.Retreat_button.Click += (a, b) => this.tabControl_switch.SelectedIndex++;
+
+            this.btn_set_default.Click += (a, b) =>
+                {
+                    // SetDefault reads its values from g_main, so it must run after readXML has
+                    // been given the default file.
+                    GlobalHelper.g_main.readXML(AppDomain.CurrentDomain.BaseDirectory + @"\cfg\CamScan_cfg\LastSetting_Default.xml");
+                    SetDefault();
+                };
+            this.saveButton.Click += (a, b) => 
+            {
+                SaveXML_Cust();
+                Close();
+            };
+        }
+        private void SetDefault()
+        {
+            this.u_DevSet.DVI = GlobalHelper.g_main.DVI;
+            this.u_ImgProSet.IPI = GlobalHelper.g_main.IPI;
+            this.u_MergeSet.MI = GlobalHelper.g_main.MI;
+            this.u_SaveSet.SI = GlobalHelper.g_main.SI;
+        }
+        /// <summary>
+        /// 使用高拍仪的设置
+        /// </summary>
+        public void SaveXML_Cust()
+        {
+            // Any failure here, including a missing cfg\CamScan_cfg folder when saving, is
+            // swallowed, so no file is written and the save button still closes the window.
+            try
+            {
+                //写入生成的结果文件
+                string path = AppDomain.CurrentDomain.BaseDirectory;
+
+                XmlDocument doc = new XmlDocument();
+                XmlDeclaration xmldec;
+                // XmlDocument.Save writes the file in the encoding named in this declaration, so
+                // GB2312 is the file's actual encoding.
+                xmldec = doc.CreateXmlDeclaration("1.0", "GB2312", null);
+                doc.AppendChild(xmldec);
+
+                XmlElement LastSettingNode = doc.CreateElement("LastSetting");
+                doc.AppendChild(LastSettingNode);
+
+                XmlElement TabControlNode = doc.CreateElement("TabControl");
+                // CurSelect holds only what a caller assigned; it is not read from
+                // tabControl_switch when saving.
+                TabControlNode.SetAttribute("TabSelect", CurSelect.ToString());
+                LastSettingNode.AppendChild(TabControlNode);
+
+                XmlElement DevNode = doc.CreateElement("Dev");
+                DevNode.SetAttribute("PhotoModel", DVI.PhotoModel.ToString());
+                LastSettingNode.AppendChild(DevNode);
+
+                XmlElement MergerNode = doc.CreateElement("Merger");
+                MergerNode.SetAttribute("CaptureType", MI.CaptureType.ToString());
+                MergerNode.SetAttribute("Sec", MI.Sec.ToString());
+                MergerNode.SetAttribute("Sensitivity", MI.Sensitivity.ToString());
+                MergerNode.SetAttribute("OpenAF", MI.OpenAF.ToString());
+                MergerNode.SetAttribute("MergerType", MI.MergerType.ToString());
+                MergerNode.SetAttribute("FileMergerType", MI.FileMergeType.ToString());
+                LastSettingNode.AppendChild(MergerNode);
+
+                XmlElement SaveNode = doc.CreateElement("SaveFile");
+                // If one SaveFile attribute throws, the ones after it are skipped, but the
+                // SaveFile element is still appended with whatever was set.
+                try
+                {
+                    SaveNode.SetAttribute("Folder", SI.Folder.ToString());
+                    SaveNode.SetAttribute("Proix", SI.Proix.ToString());
+                    SaveNode.SetAttribute("Barcode", SI.Barcode.ToString());
+                    SaveNode.SetAttribute("SN", SI.SN.ToString());
+                    SaveNode.SetAttribute("Data", SI.Data.ToString());
+                    SaveNode.SetAttribute("SaveByPlan", SI.SaveByPlan.ToString());
+                }
+                catch (Exception)
+                { }
+                LastSettingNode.AppendChild(SaveNode);
+
+                XmlElement ImgProNode = doc.CreateElement("ImgPro");
+                ImgProNode.SetAttribute("Type", IPI.Type.ToString());
+                ImgProNode.SetAttribute("Format", IPI.Format.ToString());
+                ImgProNode.SetAttribute("JPGP", IPI.JpgP.ToString());
+                ImgProNode.SetAttribute("Word", IPI.Word.ToString());
+                ImgProNode.SetAttribute("Font", IPI.Font.ToString());
+                ImgProNode.SetAttribute("Bk", IPI.Bk.ToString());
+                ImgProNode.SetAttribute("Noisy", IPI.Noisy.ToString());
+                ImgProNode.SetAttribute("Distort", IPI.Distort.ToString());
+                ImgProNode.SetAttribute("FontHV", IPI.FontHV.ToString());
+                ImgProNode.SetAttribute("AdjustSkew", IPI.AdjustSkew.ToString());
+                ImgProNode.SetAttribute("WM", IPI.WM.ToString());
+                ImgProNode.SetAttribute("PDFP", IPI.PDFP.ToString());
+                LastSettingNode.AppendChild(ImgProNode);
+
+                // This top-level Folder element stores GlobalHelper.strSaveImgFolder and is
+                // separate from the Folder attribute on SaveFile.
+                XmlElement OtherNode = doc.CreateElement("Folder");
+                OtherNode.SetAttribute("name", GlobalHelper.strSaveImgFolder);
+                LastSettingNode.AppendChild(OtherNode);
+
+                // BaseDirectory usually ends with a separator, so the joined path can contain a
+                // doubled backslash, which Windows accepts.
+                doc.Save(path + @"\cfg\CamScan_cfg\LastSetting_CustomSave.xml");
+                Console.Write(doc.OuterXml);
+            }
+            catch (Exception)
+            {
+            }
+        }
+    }
+}
