@@ -9,7 +9,6 @@ using System.Xml;
 using System.Xml.Serialization;
 using Newtonsoft.Json;
 using System.Drawing;
-using CamScan.Controls;
 using System.Security.Principal;
 using WinShell;
 using CamScan_Language;
@@ -180,8 +179,8 @@ namespace CamScan
                 MI.MergerType = Convert.ToInt32(xml.DocumentElement["Merger"].Attributes["MergerType"].Value);
 
             //添加读取批量拼接类型
-            if (xml.DocumentElement["Merger"].HasAttribute("FileMergeType"))
-                MI.FileMergeType = Convert.ToInt32(xml.DocumentElement["Merger"].Attributes["FileMergeType"].Value);
+            if (xml.DocumentElement["Merger"].HasAttribute("FileMergerType"))
+                MI.FileMergeType = Convert.ToInt32(xml.DocumentElement["Merger"].Attributes["FileMergerType"].Value);
 
             if (xml.DocumentElement["RI"].HasAttribute("RcoType"))
                 RI.RcoType = Convert.ToInt32(xml.DocumentElement["RI"].Attributes["RcoType"].Value);

@@ -1,5 +1,3 @@
-using CamScan.Lib;
-using CamScan.tools;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,22 +8,10 @@ using System.Windows.Input;
 using System.Threading;
 using System.Diagnostics;
 using CmmImageHelper;
-using Utility;
 using System.Runtime.InteropServices;
-using CamScan.convert;
 using System.Windows.Forms;
-using example.outLog;
-using CamScan.XMLSerialize;
-using CamScan.tools.Classify;
-using CamScan.Helpers;
-using CamScan.tools.Security;
-using CamScan.After_sales_service;
-using CamScan.RedisTool;
-using CamScan.win;
 using System.Drawing;
 using Application = System.Windows.Application;
-using CamScan.Utilities;
-using CamScan.Comment;
 using Microsoft.Win32;
 
 namespace CamScan
@@ -361,7 +347,7 @@ namespace CamScan
             string newpath = oldPath;
             // CaptureImage must run first, because it fills the raw size and buffer read on the
             // next lines.
-            CmmImageHelper.CmmCaptureHelper.CaptureImage(CaptureHelper._curDevHandle);
+            CmmCaptureHelper.CaptureImage(CaptureHelper._curDevHandle);
             int _nWidth = CaptureHelper._nRWidth;
             int _nHeight = CaptureHelper._nRHeight;
             // This is a 24-bit frame, three bytes per pixel, e.g. 1920 x 1080 x 3 = 6,220,800
@@ -382,8 +368,8 @@ namespace CamScan
             float devxdpi = 0;
             float devydpi = 0;
             CaptureHelper.GetDPI(ref devxdpi, ref devydpi, ref imgpro.MaxWidthResolution, ref imgpro.MaxHeightResolution);
-            CmmImageHelper.CmmCaptureHelper.GetCurResolution(CaptureHelper._curDevHandle, ref CaptureHelper._mainDevVideoWidthEffect, ref CaptureHelper._mainDevVideoHeigthEffect, 0);
-            CmmImageHelper.CmmImageHelper.OpenStanderDevice(CmmImageHelper.CmmCaptureHelper.CheckLicense(CaptureHelper._curDevHandle));
+            CmmCaptureHelper.GetCurResolution(CaptureHelper._curDevHandle, ref CaptureHelper._mainDevVideoWidthEffect, ref CaptureHelper._mainDevVideoHeigthEffect, 0);
+            CmmImageHelper.CmmImageHelper.OpenStanderDevice(CmmCaptureHelper.CheckLicense(CaptureHelper._curDevHandle));
             imgpro.devXDpi = (int)devxdpi;
             imgpro.devYDpi = (int)devydpi;
             LeftBordInfo leftBorderInfo_tmp = _leftBorderInfo;

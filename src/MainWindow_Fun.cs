@@ -18,6 +18,8 @@ using System.Web.Script.Serialization;
 
 namespace CamScan
 {
+    using CmmImageHelper = global::CmmImageHelper.CmmImageHelper;
+
     public partial class MainWindow : Window
     {
         //抓图过程

@@ -24,7 +24,6 @@ using System.Web;
 using System.IO.Compression;
 using System.Web.Script.Serialization;
 
-using CamScan_DB;
 
 namespace CamScan
 {
