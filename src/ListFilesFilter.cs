@@ -44,8 +44,8 @@ namespace CamScan
 
 
         /// <summary>
-        /// The file's extension is matched as a case-sensitive substring of ImageFilesFilter, so
-        /// ".JPG" gives false, as does a name with no extension.
+        /// The file's extension is matched, in any case, as a substring of ImageFilesFilter; a name
+        /// with no extension gives false.
         /// </summary>
         public static bool IsImage(string szImg)
         {
@@ -57,7 +57,7 @@ namespace CamScan
 
             string sExt = fi.Extension;
 
-            if (sExt.Length > 0 && ImageFilesFilter.IndexOf(sExt) >= 0)
+            if (sExt.Length > 0 && ImageFilesFilter.IndexOf(sExt, StringComparison.OrdinalIgnoreCase) >= 0)
             {
                 return true;
             }
