@@ -58,5 +58,29 @@ namespace CamScan
             get { return _fileMergeType; }
             set { _fileMergeType = value; }
         }
+
+        /// <summary>
+        /// 双面拍摄的拼接方式；CombineImage 的拼接代码与之相同
+        /// </summary>
+        public static class MergerTypes
+        {
+            public const int Vertical = 1;
+            public const int Horizontal = 2;
+            /// <summary>
+            /// 正反面
+            /// </summary>
+            public const int Reverso = 3;
+        }
+
+        /// <summary>
+        /// FileMergeType 除 GlobalEnum.FileMergeType 以外的取值
+        /// </summary>
+        public static class FileMergeTypes
+        {
+            /// <summary>
+            /// 每次普通拍摄单独存成一页 PDF
+            /// </summary>
+            public const int SingleCapture = 3;
+        }
     }
 }
