@@ -25,7 +25,7 @@ namespace CamScan
         //设备列表：友好名，以及按同一编号排列的设备显示名（打开设备、匹配热插拔用）
         public static List<string> _devList = new List<string>();
         public static List<SubDevice> _devSubList = new List<SubDevice>();
-        //主头分辨率 "宽X高"；副头分辨率（由副头打开时填写）与选中的副头分辨率
+        //主头分辨率 "宽X高"；副头分辨率（InitVCapture 填写）与选中的副头分辨率
         public static List<string> _resList = new List<string>();
         public static List<string> _vresList = new List<string>();
         public static string strSubResolution;
@@ -50,7 +50,7 @@ namespace CamScan
         public static int _mainDevVideoHeigthPreview;
         public static bool _newCap;
         public static bool _bIsDrawingCaptrue;
-        //副头预览帧
+        //副头预览帧（副头 RegOutPut 回调填写）
         public static byte[] _vDevVideo;
         public static int _vDevVideoWidth;
         public static int _vDevVideoHeigth;
@@ -102,6 +102,21 @@ namespace CamScan
             _mainDevVideoWidthPreview = width;
             _mainDevVideoHeigthPreview = height;
             _newCap = true;
+            return true;
+        }
+
+        private static readonly CmmCaptureHelper.pPutImage _vOutPut = OnVOutPut;
+
+        private static bool OnVOutPut(IntPtr src, int width, int height, int size)
+        {
+            if (_bIsDrawingVCaptrue)
+                return true;
+            if (_vDevVideo == null || _vDevVideo.Length != size)
+                _vDevVideo = new byte[size];
+            Marshal.Copy(src, _vDevVideo, 0, size);
+            _vDevVideoWidth = width;
+            _vDevVideoHeigth = height;
+            _newVCap = true;
             return true;
         }
 
@@ -235,11 +250,53 @@ namespace CamScan
             _newCap = false;
         }
 
+        /// <summary>
+        /// 打开编号为 devindex 的设备作副头，填写副头分辨率列表（"宽x高"），有选中的 strSubResolution 时用它
+        /// </summary>
+        public static bool InitVCapture(int devindex)
+        {
+            CloseVCap();
+            if (devindex < 0 || devindex >= _devSubList.Count)
+                return false;
+            string name = _devSubList[devindex].DeviceDisplayName;
+            int handle = CmmCaptureHelper.CreateVideoDevice(name);
+            if (handle <= 0)
+                return false;
+
+            _vresList.Clear();
+            int count = CmmCaptureHelper.GetResolutionCount(handle, 0);
+            for (int i = 0; i < count; i++)
+            {
+                int w = 0, h = 0;
+                CmmCaptureHelper.GetResolution(handle, i, ref w, ref h, 0);
+                _vresList.Add(w + "x" + h);
+            }
+            if (strSubResolution != null && _vresList.Contains(strSubResolution))
+            {
+                string[] wh = strSubResolution.Split('x');
+                CmmCaptureHelper.SetResolution(handle, Convert.ToInt32(wh[0]), Convert.ToInt32(wh[1]), 0, 0);
+            }
+
+            CmmCaptureHelper.RegOutPut(handle, _vOutPut);
+            if (CmmCaptureHelper.Run(handle) < 0)
+            {
+                CmmCaptureHelper.UnRegOutPut(handle, _vOutPut);
+                CmmCaptureHelper.CloseVideoDevice(handle);
+                return false;
+            }
+            _curVDevHandle = handle;
+            _curVDevIndex = devindex;
+            _curVDevName = name;
+            GlobalHelper._vDevOpen = true;
+            return true;
+        }
+
         public static void CloseVCap()
         {
             if (_curVDevHandle != 0)
             {
                 CmmCaptureHelper.Stop(_curVDevHandle);
+                CmmCaptureHelper.UnRegOutPut(_curVDevHandle, _vOutPut);
                 CmmCaptureHelper.CloseVideoDevice(_curVDevHandle);
                 _curVDevHandle = 0;
             }

@@ -162,6 +162,30 @@ namespace CamScan
         }
 
         /// <summary>
+        /// 视频展台（副头）按钮：打开主头以外的第一个设备，画在 con_vcap 里；已打开时关闭
+        /// </summary>
+        private void btn_vcap_Click(object sender, RoutedEventArgs e)
+        {
+            if (_bIsVcapOpen)
+            {
+                CloseVCap();
+                return;
+            }
+            for (int i = 0; i < CaptureHelper._devSubList.Count; i++)
+            {
+                if (i != CaptureHelper._curDevIndex && CaptureHelper.InitVCapture(i))
+                {
+                    _bIsVcapOpen = true;
+                    canvas_vcap.Visibility = con_vcap.Visibility = Visibility.Visible;
+                    _vcapThread = new Thread(new ThreadStart(vCapDraw));
+                    _vcapThread.Start();
+                    return;
+                }
+            }
+            new win_Tip(Application.Current.Resources["string_main_NoVideoFaile_Plans"] as string).Show();
+        }
+
+        /// <summary>
         /// 托盘按钮
         /// </summary>
         private void btn_tray_Click(object sender, RoutedEventArgs e)
@@ -255,24 +279,18 @@ namespace CamScan
         }
 
         /// <summary>
-        /// 按窗口大小重新摆放主头画面（绘图线程在画面大小改变时调用）
+        /// 按窗口大小重新摆放主头画面（绘图线程在画面大小改变时调用）：FitCapture5Win 算比例、
+        /// 按新比例摆放副头和手动区域，这里再把画面控件设为算出的大小
         /// </summary>
         public void FitCapture4Win()
         {
             this.Dispatcher.Invoke(new Action(() =>
             {
-                InitCameraPreviewWithVideoWindow(grid_capture_all.ActualWidth, grid_capture_all.ActualHeight,
-                    CaptureHelper._mainDevVideoWidthEffect, CaptureHelper._mainDevVideoHeigthEffect,
-                    ref CaptureHelper._dVideoCtrl_W, ref CaptureHelper._dVideoCtrl_H, ref CaptureHelper.tempAM, ref pro_11);
-                // 最大 800%
-                Pro_Max = 8 / CaptureHelper.tempAM;
+                FitCapture5Win();
                 grid_capture_video.Width = CaptureHelper._dVideoCtrl_W;
                 grid_capture_video.Height = CaptureHelper._dVideoCtrl_H;
                 img_capture_video.Visibility = Visibility.Visible;
-                ZoomTooltip(CurrentVideoRadio + "%");
             }));
-            CaptureHelper._bIsSetCapWH = false;
-            CaptureHelper._bIsWindowSizeChanged = false;
         }
 
         /// <summary>
