@@ -19,6 +19,7 @@ namespace CamScan
     {
         private bool _bCapture_Busy;                // 拍照线程运行中
         private win_PreviewPhoto _wCapture_SC;      // 定时连拍窗口
+        private win_PreviewPhoto _wCapture_Double;  // 双面拍摄预览窗口
         private DispatcherTimer _timerCapture_Tip;
 
         // 一键WORD所用识别程序在注册表 App Paths 中的名字
@@ -127,6 +128,23 @@ namespace CamScan
                                 {
                                     new win_PreviewPhoto(0, listFile[0]).Show();
                                 }
+                            }
+                        }
+
+                        // 双面拍摄：拍完第一面时预览窗口显示它，两面合成后关闭
+                        if (lbi.CaptureStyle == LeftBordInfo.CaptureStyleTypes.DoubleCapture && CSI.bCaptureTip)
+                        {
+                            if (_byteDoubleCapture != null && _wCapture_Double == null)
+                            {
+                                win_PreviewPhoto w = new win_PreviewPhoto(1, "");
+                                w.Closed += (a, b) => { if (_wCapture_Double == w) _wCapture_Double = null; };
+                                w.DoubleCapturePreview(_byteDoubleCapture, _nDoubleCaptureWidth, _nDoubleCaptureHeight, _nDoubleCaptureBpp, _byteDoubleCapture.Length / _nDoubleCaptureHeight);
+                                w.Show();
+                                _wCapture_Double = w;
+                            }
+                            else if (_byteDoubleCapture == null && _wCapture_Double != null)
+                            {
+                                _wCapture_Double.HideDoubleCapturePreview();
                             }
                         }
 
