@@ -91,17 +91,25 @@ namespace CamScan
         private static readonly CmmCaptureHelper.pPutImage _outPut = OnOutPut;
         private static readonly CmmCaptureHelper.pEventListener _eventListener = OnEvent;
 
+        //正在画上一帧时不改写缓存
+        private static bool CopyFrame(bool bDrawing, IntPtr src, int size, ref byte[] buf)
+        {
+            if (bDrawing)
+                return false;
+            if (buf == null || buf.Length != size)
+                buf = new byte[size];
+            Marshal.Copy(src, buf, 0, size);
+            return true;
+        }
+
         private static bool OnOutPut(IntPtr src, int width, int height, int size)
         {
-            //正在画上一帧时不改写缓存
-            if (_bIsDrawingCaptrue)
-                return true;
-            if (_mainDevVideo == null || _mainDevVideo.Length != size)
-                _mainDevVideo = new byte[size];
-            Marshal.Copy(src, _mainDevVideo, 0, size);
-            _mainDevVideoWidthPreview = width;
-            _mainDevVideoHeigthPreview = height;
-            _newCap = true;
+            if (CopyFrame(_bIsDrawingCaptrue, src, size, ref _mainDevVideo))
+            {
+                _mainDevVideoWidthPreview = width;
+                _mainDevVideoHeigthPreview = height;
+                _newCap = true;
+            }
             return true;
         }
 
@@ -109,14 +117,12 @@ namespace CamScan
 
         private static bool OnVOutPut(IntPtr src, int width, int height, int size)
         {
-            if (_bIsDrawingVCaptrue)
-                return true;
-            if (_vDevVideo == null || _vDevVideo.Length != size)
-                _vDevVideo = new byte[size];
-            Marshal.Copy(src, _vDevVideo, 0, size);
-            _vDevVideoWidth = width;
-            _vDevVideoHeigth = height;
-            _newVCap = true;
+            if (CopyFrame(_bIsDrawingVCaptrue, src, size, ref _vDevVideo))
+            {
+                _vDevVideoWidth = width;
+                _vDevVideoHeigth = height;
+                _newVCap = true;
+            }
             return true;
         }
 
