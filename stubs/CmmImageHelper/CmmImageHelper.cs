@@ -1,6 +1,6 @@
 // 替身：设备厂商图像库 CmmImageHelper 的替代品，只有程序调用到的函数。
-// 真做的：存 JPG（给定质量）、TIF、PDF，把排队的文件合成一个 PDF / TIF，按 RotateMode 旋转，文字水印。
-// 替身（什么也不做）：文档处理（裁切、去底色、去噪、纠偏、文字方向）与纸张检测 CheckShoootImage（总是 0）。
+// 真做的：存 JPG（给定质量）、TIF、PDF，把排队的文件合成一个 PDF / TIF，按 Crop* 区域裁切，按 RotateMode 旋转，文字水印。
+// 替身（什么也不做）：文档处理（自动裁切、去底色、去噪、纠偏、文字方向）与纸张检测 CheckShoootImage（总是 0）。
 // 授权：OpenStanderDevice 只记下调用方给的授权结果（CheckLicense 的句柄或 IsStanderDevice 的个数），
 // 不大于 0 即未授权，此时 ProcessImage 失败；本库不替任何设备通过授权。
 // 图像缓存与相机帧相同：24 位 BGR，行自下而上，每行按 4 字节对齐。
