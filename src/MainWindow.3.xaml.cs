@@ -207,7 +207,7 @@ namespace CamScan
         }
 
         //检查纸张
-        private void AutoCapture()
+        public void AutoCapture()
         {
             _nAutoCaptureResult = CmmImageHelper.CmmImageHelper.CheckShoootImage(CaptureHelper._mainDevVideo, CaptureHelper._mainDevVideoWidthPreview, CaptureHelper._mainDevVideoHeigthPreview, 24, 10);
 

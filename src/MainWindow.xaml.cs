@@ -82,7 +82,7 @@ namespace CamScan
         HookProc KeyboardHookProcedure;    //键盘钩子函数
 
         private Thread _threadSound;
-        private DispatcherTimer timerHotKey = new DispatcherTimer();
+        private DispatcherTimer timerHotKey;
 
         #endregion
 
@@ -658,10 +658,10 @@ namespace CamScan
             if (CaptureHelper.RunCamera() == true)
             {
                 LogHelper.WriteLog("开启设备成功，准备开启绘图和机身按键检测2个线程");
-                if (ReadDetectGPIOXML() == false)
+                if (ReadDetectGPIOXML() == true)
                 {
                     // The GPIO polling thread is created once and reused across reopens; it is
-                    // started only when ReadDetectGPIOXML returns false.
+                    // started only when ReadDetectGPIOXML says detection is on.
                     if (_threadDetectGPIO == null)
                     {
                         _threadDetectGPIO = new System.Threading.Thread(new System.Threading.ThreadStart(DetectGPIO));

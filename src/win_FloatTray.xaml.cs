@@ -102,6 +102,11 @@ namespace CamScan
                     CaptureHelper._bIsDrawingCaptrue = true;
                     this.Dispatcher.Invoke(new Action(() =>
                     {
+                        // 自动连拍的纸张检测：托盘下主界面的绘图线程已停，在这里做
+                        if (GlobalHelper.g_main._bIsAutoCapture)
+                        {
+                            GlobalHelper.g_main.AutoCapture();
+                        }
                         BitmapSource bs = CaptureHelper.GetCaptureImage();
                         if (bs != null)
                         {
