@@ -488,14 +488,12 @@ namespace CamScan
         {
             wPlan wp = new wPlan(ListBTI, SelBTI);
             wp.ShowDialog();
-            if (wp.isClosed)
+            // 勾选直接改动 SelBTI，取消时也已改动；方案按钮按位置对应 SelBTI，无论怎样关闭都重建
+            sp_plan.Children.Clear();
+            _planBt.Clear();
+            foreach (ButtonInfo bti in SelBTI)
             {
-                sp_plan.Children.Clear();
-                _planBt.Clear();
-                foreach (ButtonInfo bti in SelBTI)
-                {
-                    AddPlanBT(bti);
-                }
+                AddPlanBT(bti);
             }
         }
 

@@ -48,6 +48,7 @@ namespace CamScan
             #region 确定
             btn_ok.Click += (a, b) =>
                 {
+                    SaveSelected();
                     this.isClosed = true;
                     this.Close();
                     GC.Collect();
@@ -156,6 +157,7 @@ namespace CamScan
             foreach (FileInfo f in directoryInfo.GetFiles())
             {
                 ButtonInfo bi = new ButtonInfo();
+                bi.strXMLPath = f.FullName;
                 bi.DI = new DevInfo();
                 bi.LBI = new LeftBordInfo();
                 bi.MI = new MergerInfo();
@@ -282,6 +284,8 @@ namespace CamScan
                 #region 图像分切
                 try
                 {
+                    // 没有的项同 readPlanXML 取 SpecialControl，拍照时用主界面的设置
+                    bi.MI.Sensitivity = myDoc.DocumentElement["Merger"].HasAttribute("Sensitivity") ? Convert.ToInt32(myDoc.DocumentElement["Merger"].Attributes["Sensitivity"].Value) : MainWindow.SpecialControl;
                     bi.MI.CaptureType = Convert.ToInt32(myDoc.DocumentElement["Merger"].Attributes["CaptureType"].Value);
                     bi.MI.Sec = Convert.ToInt32(myDoc.DocumentElement["Merger"].Attributes["Sec"].Value);
                     bi.MI.OpenAF = Convert.ToInt32(myDoc.DocumentElement["Merger"].Attributes["OpenAF"].Value.ToLower());
@@ -296,6 +300,7 @@ namespace CamScan
                     bi.MI.OpenAF = 0;
                     bi.MI.MergerType = 1;
                     bi.MI.FileMergeType = 0;
+                    bi.MI.Sensitivity = MainWindow.SpecialControl;
 
                 }
                 #endregion
@@ -340,6 +345,7 @@ namespace CamScan
 
                     // The catch sets nothing. Values parsed before the failing attribute are kept,
                     // and the rest keep whatever the ImgProInfo constructor gave them.
+                    bi.IPI.AdjustSkew = myDoc.DocumentElement["ImgPro"].HasAttribute("AdjustSkew") ? Convert.ToInt32(myDoc.DocumentElement["ImgPro"].Attributes["AdjustSkew"].Value) : MainWindow.SpecialControl;
                     bi.IPI.Type = Convert.ToInt32(myDoc.DocumentElement["ImgPro"].Attributes["Type"].Value);
                     bi.IPI.Format = Convert.ToInt32(myDoc.DocumentElement["ImgPro"].Attributes["Format"].Value);
                     bi.IPI.JpgP = Convert.ToInt32(myDoc.DocumentElement["ImgPro"].Attributes["JPGP"].Value);
@@ -506,6 +512,28 @@ namespace CamScan
             catch (Exception ex)
             {
 
+            }
+        }
+        #endregion
+        #region 保存选中状态
+        /// <summary>
+        /// 把每个方案的勾选写回它的文件（State isSelected），下次启动时 readPlanXML 按它放方案按钮
+        /// </summary>
+        public void SaveSelected()
+        {
+            foreach (ButtonInfo bi in ListBTI)
+            {
+                try
+                {
+                    XmlDocument myDoc = new XmlDocument();
+                    myDoc.Load(bi.strXMLPath);
+                    myDoc.DocumentElement["State"].SetAttribute("isSelected", bi.IsSelected ? "true" : "false");
+                    myDoc.Save(bi.strXMLPath);
+                }
+                catch (Exception ex)
+                {
+                    LogHelper.WriteErrorLog("保存方案选中状态出错：" + ex.Message);
+                }
             }
         }
         #endregion
