@@ -78,7 +78,9 @@ namespace CamScan
             try
             {
                 ReadOpenModelXML();
-                readXML(str + @"\cfg\CamScan_cfg\LastSetting_Default.xml");
+                // 设置窗口保存过的设置优先，没有时用默认设置
+                string strCustom = str + @"\cfg\CamScan_cfg\LastSetting_CustomSave.xml";
+                readXML(System.IO.File.Exists(strCustom) ? strCustom : str + @"\cfg\CamScan_cfg\LastSetting_Default.xml");
             }
             catch (Exception ex)
             {

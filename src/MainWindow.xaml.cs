@@ -101,7 +101,7 @@ namespace CamScan
         public System.Windows.Shapes.Line _lineCD;
         public System.Windows.Shapes.Line _lineDA;
 
-        private bool isOpenRight;
+        internal bool isOpenRight;
         private bool isOpenLeft;
         private Point _pointDown;
         private Point _pointDownInImg;

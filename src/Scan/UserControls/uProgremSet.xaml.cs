@@ -145,6 +145,69 @@ namespace Scan.UserControls
                 ImgProNode.SetAttribute("PDFP", IPI.PDFP.ToString());
                 LastSettingNode.AppendChild(ImgProNode);
 
+                // 其余各组取主界面当前的值，名字与 readXML 读的相同，保存的文件能整个读回
+                MainWindow main = GlobalHelper.g_main;
+                XmlElement LeftBordNode = doc.CreateElement("LeftBordInfo");
+                LeftBordNode.SetAttribute("skew", main.LeftBorderInfo.Skew.ToString());
+                LeftBordNode.SetAttribute("captureStyle", main.LeftBorderInfo.CaptureStyle.ToString());
+                LeftBordNode.SetAttribute("exp", main.LeftBorderInfo.Exp.ToString());
+                LeftBordNode.SetAttribute("captureSize", main.LeftBorderInfo.CaptureSize.ToString());
+                LeftBordNode.SetAttribute("AutoArea_Top", main.AutoArea_Top.ToString());
+                LeftBordNode.SetAttribute("AutoArea_Left", main.AutoArea_Left.ToString());
+                LeftBordNode.SetAttribute("AutoArea_Width", main.AutoArea_Width.ToString());
+                LeftBordNode.SetAttribute("AutoArea_Height", main.AutoArea_Height.ToString());
+                LastSettingNode.AppendChild(LeftBordNode);
+
+                XmlElement RightBordNode = doc.CreateElement("RightBordInfo");
+                RightBordNode.SetAttribute("IsOpenRight", main.isOpenRight.ToString());
+                LastSettingNode.AppendChild(RightBordNode);
+
+                XmlElement RINode = doc.CreateElement("RI");
+                RINode.SetAttribute("RcoType", main.RI.RcoType.ToString());
+                RINode.SetAttribute("PassportType", main.RI.PassportType.ToString());
+                RINode.SetAttribute("OcrType", main.RI.OcrType.ToString());
+                RINode.SetAttribute("IsOpenResult", main.RI.IsOpenResult.ToString());
+                LastSettingNode.AppendChild(RINode);
+
+                XmlElement VCSINode = doc.CreateElement("VCSI");
+                VCSINode.SetAttribute("deploy", main.CSI.bHighProfile.ToString());
+                VCSINode.SetAttribute("FloatTime", main.CSI.nTrayHideTime.ToString());
+                VCSINode.SetAttribute("Sound", main.CSI.bOpenSound.ToString());
+                VCSINode.SetAttribute("CapTip", main.CSI.bCaptureTip.ToString());
+                VCSINode.SetAttribute("ShowModel", main.CSI.bShowModel.ToString());
+                VCSINode.SetAttribute("ExitWay", main.CSI.bExitWay.ToString());
+                LastSettingNode.AppendChild(VCSINode);
+
+                XmlElement ViaMegerNode = doc.CreateElement("ViaMeger");
+                ViaMegerNode.SetAttribute("IsMeger", main.VI.IsMeger.ToString());
+                ViaMegerNode.SetAttribute("PosType", main.VI.PosType.ToString());
+                ViaMegerNode.SetAttribute("X", main.VI.X.ToString());
+                ViaMegerNode.SetAttribute("Y", main.VI.Y.ToString());
+                ViaMegerNode.SetAttribute("Width", main.VI.Width.ToString());
+                ViaMegerNode.SetAttribute("Height", main.VI.Height.ToString());
+                ViaMegerNode.SetAttribute("SolutionWidth", main.VI.nSolutionWidth.ToString());
+                ViaMegerNode.SetAttribute("SolutionHeight", main.VI.nSolutionHeight.ToString());
+                LastSettingNode.AppendChild(ViaMegerNode);
+
+                XmlElement CloudNode = doc.CreateElement("Cloud");
+                CloudNode.SetAttribute("URL", main.LI.Url);
+                CloudNode.SetAttribute("User", main.LI.User);
+                CloudNode.SetAttribute("Password", main.LI.Pwd);
+                LastSettingNode.AppendChild(CloudNode);
+
+                XmlElement WMNode = doc.CreateElement("wm");
+                WMNode.SetAttribute("bIsWater", main.WMINFO.bIsWaterMark.ToString());
+                WMNode.SetAttribute("strWaterWord", main.WMINFO.Text);
+                WMNode.SetAttribute("strFontFamily", main.WMINFO.Font);
+                WMNode.SetAttribute("nRotate", main.WMINFO.Rotate.ToString());
+                WMNode.SetAttribute("nPos", main.WMINFO.Pos.ToString());
+                WMNode.SetAttribute("color_R", main.WMINFO.Color_R.ToString());
+                WMNode.SetAttribute("color_G", main.WMINFO.Color_G.ToString());
+                WMNode.SetAttribute("color_B", main.WMINFO.Color_B.ToString());
+                WMNode.SetAttribute("color", main.WMINFO.Color);
+                WMNode.SetAttribute("timewater", main.WMINFO.bRightDownWater.ToString());
+                LastSettingNode.AppendChild(WMNode);
+
                 // This top-level Folder element stores GlobalHelper.strSaveImgFolder and is
                 // separate from the Folder attribute on SaveFile.
                 XmlElement OtherNode = doc.CreateElement("Folder");
