@@ -191,8 +191,10 @@ namespace CamScan
                 tmpSI.Barcode = bntInfo.SI.Barcode != SpecialControl ? bntInfo.SI.Barcode : this.SI.Barcode;
                 tmpSI.Data = bntInfo.SI.Data != SpecialControl ? bntInfo.SI.Data : this.SI.Data;
                 tmpSI.SN = bntInfo.SI.SN != SpecialControl ? bntInfo.SI.SN : this.SI.SN;
-                // The folder always comes from the main settings; a button cannot override it.
+                // The folder and the folder per plan always come from the main settings; a button
+                // cannot override them.
                 tmpSI.Folder = this.SI.Folder;
+                tmpSI.SaveByPlan = this.SI.SaveByPlan;
                 this.Capture_SI = tmpSI;
 
                 return true;
@@ -771,8 +773,8 @@ namespace CamScan
                         {
                             double LeftOld1 = (double)con_shoudong.GetValue(Canvas.LeftProperty) / dOld;
                             double TopOld1 = (double)con_shoudong.GetValue(Canvas.TopProperty) / dOld;
-                            double widthOld1 = con_shoudong.ActualWidth / dOld;
-                            double heightOld1 = con_shoudong.ActualHeight / dOld;
+                            double widthOld1 = con_shoudong.Width / dOld;
+                            double heightOld1 = con_shoudong.Height / dOld;
                             con_shoudong.Width = widthOld1 * CaptureHelper.tempAM;
                             con_shoudong.Height = heightOld1 * CaptureHelper.tempAM;
                             con_shoudong.SetValue(Canvas.TopProperty, TopOld1 * CaptureHelper.tempAM);

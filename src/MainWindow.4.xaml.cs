@@ -120,6 +120,8 @@ namespace CamScan
             {
                 LogHelper.WriteLog("主头开启失败，显示背景，并给出提示");
                 ShowBKWithoutCapture();
+                // 设备列表照样填写，可以选别的摄像头
+                ShowCapture(0);
                 win_Tip wtpOpenFail = new win_Tip(Application.Current.Resources["string_main_NoVideoFaile_Plans"] as string);
                 wtpOpenFail.Show();
             }

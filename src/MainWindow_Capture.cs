@@ -82,7 +82,13 @@ namespace CamScan
                 try
                 {
                     // 条码命名时从当前预览帧识别条码
+                    int nIndex = imgIndex;
                     str_Capture_ImgPath = GetFilePath(Capture_SI, ipi, CaptureHelper._mainDevVideo, CaptureHelper._mainDevVideoWidthPreview, CaptureHelper._mainDevVideoHeigthPreview, 24);
+                    // 双面拍摄的序号在两面合成时才取
+                    if (lbi.CaptureStyle == LeftBordInfo.CaptureStyleTypes.DoubleCapture)
+                    {
+                        imgIndex = nIndex;
+                    }
                     listFile = CaptureImage(ref _byteDoubleCapture, ref _nDoubleCaptureWidth, ref _nDoubleCaptureHeight, ref _nDoubleCaptureBpp, lbi, ipi, mi, vi);
                 }
                 catch (Exception ex)

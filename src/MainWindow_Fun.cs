@@ -479,6 +479,15 @@ namespace CamScan
 
                             listFileResult.Add(imagePath);
 
+                            // 预览窗口在第一面旁显示第二面
+                            if (_wCapture_Double != null)
+                            {
+                                _wCapture_Double.Dispatcher.Invoke(new Action(() =>
+                                {
+                                    _wCapture_Double.DoubleCapturePreview2(imgBuf, imgW, imgH, imgBpp, imgBufSize / imgH);
+                                }));
+                            }
+
                             CaptureTooltip(Application.Current.Resources["string_main_DoubleCaptureFinish"] as string, 2);
                         }
                         else
@@ -939,7 +948,7 @@ namespace CamScan
                 {
                     sPath += "\"";
                     sPath += tempPhoto.Path;
-                    sPath += "\"";
+                    sPath += "\" ";
                 }
             }
 

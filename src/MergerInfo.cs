@@ -73,14 +73,14 @@ namespace CamScan
         }
 
         /// <summary>
-        /// FileMergeType 除 GlobalEnum.FileMergeType 以外的取值
+        /// FileMergeType 取值（GlobalEnum.FileMergeType）的别名
         /// </summary>
         public static class FileMergeTypes
         {
             /// <summary>
-            /// 每次普通拍摄单独存成一页 PDF
+            /// 每次普通拍摄单独存成一页 PDF，即 PDF 的取值
             /// </summary>
-            public const int SingleCapture = 3;
+            public const int SingleCapture = GlobalEnum.FileMergeType.PDF;
         }
     }
 }

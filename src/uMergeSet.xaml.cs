@@ -30,7 +30,6 @@ namespace CamScan
                 rb_none.IsChecked = value.FileMergeType == GlobalEnum.FileMergeType.None;
                 rb_pdf.IsChecked = value.FileMergeType == GlobalEnum.FileMergeType.PDF;
                 rb_tif.IsChecked = value.FileMergeType == GlobalEnum.FileMergeType.TIF;
-                rb_single.IsChecked = value.FileMergeType == MergerInfo.FileMergeTypes.SingleCapture;
                 mi = value;
             }
         }
@@ -52,7 +51,6 @@ namespace CamScan
             rb_none.Click += delegate { mi.FileMergeType = GlobalEnum.FileMergeType.None; };
             rb_pdf.Click += delegate { mi.FileMergeType = GlobalEnum.FileMergeType.PDF; };
             rb_tif.Click += delegate { mi.FileMergeType = GlobalEnum.FileMergeType.TIF; };
-            rb_single.Click += delegate { mi.FileMergeType = MergerInfo.FileMergeTypes.SingleCapture; };
         }
     }
 }

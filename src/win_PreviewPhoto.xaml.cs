@@ -297,7 +297,7 @@ namespace CamScan
                 tmpTransformedBitmap.Transform = transform;
                 tmpTransformedBitmap.EndInit();
 
-                this.img_preview.Source = Bmpsource;
+                this.img_preview.Source = tmpTransformedBitmap;
             }
         }
         public void DoubleCapturePreview2(byte[] byteArray, int nDoubleCaptureWidth, int nDoubleCaptureHeight, int nDoubleCaptureBpp, int effectWidth)
@@ -331,7 +331,7 @@ namespace CamScan
 
             // This assignment runs on the calling thread, unlike the queued visibility changes
             // above. The method must therefore be called on the window's dispatcher thread.
-            this.img_preview2.Source = Bmpsource;
+            this.img_preview2.Source = tmpTransformedBitmap;
         }
         public void HideDoubleCapturePreview()
         {
