@@ -352,11 +352,22 @@ namespace CamScan
         }
 
         /// <summary>
-        /// 按裁切模式画裁切线：Skew 为 0 或没有检测到区域时隐藏。
-        /// 纸张检测属于厂商图像库，cropCount、xList、yList 由检测结果填写。
+        /// 按裁切模式画裁切线：Skew 不为 0 时由图像库找当前预览帧的纸张外框，折成预览控件坐标
+        /// 写入 cropCount、xList、yList；Skew 为 0 或没有检测到区域时隐藏。
         /// </summary>
         public static void DrawingLine(int skew)
         {
+            if (skew != 0)
+            {
+                int[] x = new int[4], y = new int[4];
+                cropCount = CmmImageHelper.DetectPaperRect(_mainDevVideo, _mainDevVideoWidthPreview, _mainDevVideoHeigthPreview, 24, x, y);
+                for (int i = 0; i < 4 && cropCount > 0; i++)
+                {
+                    //帧的行自下而上，预览是翻转后显示的
+                    xList[i] = x[i] * tempAM;
+                    yList[i] = (_mainDevVideoHeigthPreview - 1 - y[i]) * tempAM;
+                }
+            }
             MainWindow main = GlobalHelper.g_main;
             Line[] lines = { main._lineAB, main._lineBC, main._lineCD, main._lineDA };
             bool show = skew != 0 && cropCount > 0;

@@ -1,6 +1,7 @@
 // 替身：设备厂商图像库 CmmImageHelper 的替代品，只有程序调用到的函数。
-// 真做的：存 JPG（给定质量）、TIF、PDF，把排队的文件合成一个 PDF / TIF，按 Crop* 区域裁切，按 RotateMode 旋转，文字水印。
-// 替身（什么也不做）：文档处理（自动裁切、去底色、去噪、纠偏、文字方向）与纸张检测 CheckShoootImage（总是 0）。
+// 真做的：存 JPG（给定质量）、TIF、PDF，把排队的文件合成一个 PDF / TIF，按 Crop* 区域裁切，按 RotateMode 旋转，按 Color 出彩色、灰度、黑白，文字水印，
+// 纸张检测 CheckShoootImage（画面连续静止的次数），纸张外框 DetectPaperRect（与画面边缘颜色不同的区域的外接矩形）。
+// 替身（什么也不做）：文档处理模式（DocImageProcess）、去噪（Denoise）、纠偏（isAdjustSkew）、文字方向（isTextDirectory）。
 // 授权：OpenStanderDevice 只记下调用方给的授权结果（CheckLicense 的句柄或 IsStanderDevice 的个数），
 // 不大于 0 即未授权，此时 ProcessImage 失败；本库不替任何设备通过授权。
 // 图像缓存与相机帧相同：24 位 BGR，行自下而上，每行按 4 字节对齐。
@@ -60,15 +61,85 @@ namespace CmmImageHelper
         private static readonly List<string> _pdfFiles = new List<string>();
         private static readonly List<string> _tifFiles = new List<string>();
         private static int _nStanderDevice = -1;
+        //上一帧的采样值与尺寸，及连续静止的次数
+        private static int[] _lastSample;
+        private static int _lastWidth, _lastHeight, _stillCount;
 
         public static void OpenStanderDevice(int nDevice)
         {
             _nStanderDevice = nDevice;
         }
 
+        /// <summary>
+        /// 纸张检测：返回画面自上次变化以来连续静止的次数；与上一帧采样点的平均差大于 nParam 即算变化，计数归 0
+        /// </summary>
         public static int CheckShoootImage(byte[] data, int width, int height, int bpp, int nParam)
         {
-            return 0;
+            if (data == null || width <= 0 || height <= 0 || data.Length / height < width * 3)
+            {
+                _lastSample = null;
+                return _stillCount = 0;
+            }
+            //32x32 个采样点，三个通道
+            int n = 32, stride = data.Length / height;
+            int[] s = new int[n * n * 3];
+            for (int k = 0; k < s.Length; k++)
+                s[k] = data[(k / 3 / n * height / n) * stride + (k / 3 % n * width / n) * 3 + k % 3];
+            long diff = 0;
+            bool same = _lastSample != null && _lastWidth == width && _lastHeight == height;
+            for (int k = 0; same && k < s.Length; k++)
+                diff += Math.Abs(s[k] - _lastSample[k]);
+            _stillCount = same && diff <= (long)nParam * s.Length ? _stillCount + 1 : 0;
+            _lastSample = s;
+            _lastWidth = width;
+            _lastHeight = height;
+            return _stillCount;
+        }
+
+        /// <summary>
+        /// 纸张外框：与画面边缘平均色相差明显的采样点的外接矩形，四角按 (x0,y0) (x1,y0) (x1,y1) (x0,y1) 写入 x、y，
+        /// y 为缓存中的行号（自下而上）；找到返回 1，找不到返回 0 且不写
+        /// </summary>
+        public static int DetectPaperRect(byte[] data, int width, int height, int bpp, int[] x, int[] y)
+        {
+            if (data == null || width <= 0 || height <= 0 || data.Length / height < width * 3 || x == null || y == null || x.Length < 4 || y.Length < 4)
+                return 0;
+            int stride = data.Length / height, step = Math.Max(1, Math.Min(width, height) / 256), n = 0;
+            //边缘平均色
+            int[] mean = new int[3];
+            Action<int, int> edge = (c, r) => { for (int k = 0; k < 3; k++) mean[k] += data[r * stride + c * 3 + k]; n++; };
+            for (int c = 0; c < width; c += step)
+            {
+                edge(c, 0);
+                edge(c, height - 1);
+            }
+            for (int r = 0; r < height; r += step)
+            {
+                edge(0, r);
+                edge(width - 1, r);
+            }
+            for (int k = 0; k < 3; k++)
+                mean[k] /= n;
+            int x0 = width, y0 = height, x1 = -1, y1 = -1, hits = 0;
+            for (int r = 0; r < height; r += step)
+                for (int c = 0; c < width; c += step)
+                {
+                    int p = r * stride + c * 3;
+                    if (Math.Abs(data[p] - mean[0]) + Math.Abs(data[p + 1] - mean[1]) + Math.Abs(data[p + 2] - mean[2]) <= 60)
+                        continue;
+                    x0 = Math.Min(x0, c);
+                    x1 = Math.Max(x1, c);
+                    y0 = Math.Min(y0, r);
+                    y1 = Math.Max(y1, r);
+                    hits++;
+                }
+            if (hits < 8 || x1 <= x0 || y1 <= y0)
+                return 0;
+            x[0] = x[3] = x0;
+            x[1] = x[2] = x1;
+            y[0] = y[1] = y0;
+            y[2] = y[3] = y1;
+            return 1;
         }
 
         /// <summary>
@@ -79,7 +150,7 @@ namespace CmmImageHelper
             foreach (Bitmap b in _images)
                 b.Dispose();
             _images.Clear();
-            if (data == null)
+            if (data == null || width <= 0 || height <= 0)
                 return false;
             _images.Add(FromDib(data, width, height));
             return true;
@@ -111,6 +182,8 @@ namespace CmmImageHelper
             foreach (Bitmap bmp in _images)
             {
                 bmp.RotateFlip(rotate[((ip.RotateMode % 4) + 4) % 4]);
+                if (ip.Color == 1 || ip.Color == 2)
+                    ToGray(bmp, ip.Color == 2);
                 if (wm == null || !wm.IsWaterMark || string.IsNullOrEmpty(wm.text))
                     continue;
                 int rgb = Convert.ToInt32(wm.color, 16);
@@ -127,6 +200,22 @@ namespace CmmImageHelper
                 }
             }
             return true;
+        }
+
+        //灰度：亮度写到三个通道；黑白：亮度对 128 取 0 或 255；仍为 24 位
+        private static void ToGray(Bitmap bmp, bool bw)
+        {
+            BitmapData bd = bmp.LockBits(new Rectangle(0, 0, bmp.Width, bmp.Height), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
+            byte[] buf = new byte[bd.Stride * bd.Height];
+            Marshal.Copy(bd.Scan0, buf, 0, buf.Length);
+            for (int y = 0; y < bd.Height; y++)
+                for (int p = y * bd.Stride, end = p + bd.Width * 3; p < end; p += 3)
+                {
+                    int l = (buf[p] * 114 + buf[p + 1] * 587 + buf[p + 2] * 299) / 1000;
+                    buf[p] = buf[p + 1] = buf[p + 2] = (byte)(bw ? (l < 128 ? 0 : 255) : l);
+                }
+            Marshal.Copy(buf, 0, bd.Scan0, buf.Length);
+            bmp.UnlockBits(bd);
         }
 
         public static int GetImageCount()
@@ -296,37 +385,29 @@ namespace CmmImageHelper
         /// </summary>
         public static void ConvertToTif(string path)
         {
-            Image first = null;
+            //先把各页读进内存，不锁文件，输出路径可以是排队的页之一
+            List<Image> pages = new List<Image>();
             try
             {
-                EncoderParameters ep = new EncoderParameters(1);
                 foreach (string file in _tifFiles)
+                    pages.Add(Image.FromStream(new MemoryStream(File.ReadAllBytes(file))));
+                if (pages.Count == 0)
+                    return;
+                EncoderParameters ep = new EncoderParameters(1);
+                ep.Param[0] = new EncoderParameter(Encoder.SaveFlag, (long)EncoderValue.MultiFrame);
+                pages[0].Save(path, Codec("image/tiff"), ep);
+                for (int i = 1; i < pages.Count; i++)
                 {
-                    if (first == null)
-                    {
-                        first = Image.FromFile(file);
-                        ep.Param[0] = new EncoderParameter(Encoder.SaveFlag, (long)EncoderValue.MultiFrame);
-                        first.Save(path, Codec("image/tiff"), ep);
-                    }
-                    else
-                    {
-                        using (Image img = Image.FromFile(file))
-                        {
-                            ep.Param[0] = new EncoderParameter(Encoder.SaveFlag, (long)EncoderValue.FrameDimensionPage);
-                            first.SaveAdd(img, ep);
-                        }
-                    }
+                    ep.Param[0] = new EncoderParameter(Encoder.SaveFlag, (long)EncoderValue.FrameDimensionPage);
+                    pages[0].SaveAdd(pages[i], ep);
                 }
-                if (first != null)
-                {
-                    ep.Param[0] = new EncoderParameter(Encoder.SaveFlag, (long)EncoderValue.Flush);
-                    first.SaveAdd(ep);
-                }
+                ep.Param[0] = new EncoderParameter(Encoder.SaveFlag, (long)EncoderValue.Flush);
+                pages[0].SaveAdd(ep);
             }
             finally
             {
-                if (first != null)
-                    first.Dispose();
+                foreach (Image img in pages)
+                    img.Dispose();
                 _tifFiles.Clear();
             }
         }
