@@ -126,7 +126,9 @@ namespace CamScan
                 {
                     try
                     {
-                        File.Delete(filePath);
+                        // TIF 页合并成 TIF 时结果以第一页命名，在 Windows 上就是这一页的文件，不能删
+                        if (string.Compare(filePath, strFilePath, true) != 0)
+                            File.Delete(filePath);
                     }
                     catch (Exception ep)
                     {

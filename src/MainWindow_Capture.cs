@@ -34,6 +34,8 @@ namespace CamScan
             // 连拍：第一次进入时开启自动连拍(0)或定时连拍(1)，之后由纸张检测/定时器再调用本函数拍照
             if (Capture_LBI.CaptureStyle == LeftBordInfo.CaptureStyleTypes.PdfCapture && !_bIsMulCap)
             {
+                // 本次连拍的各页，停止时合并
+                _listFilePath = new List<string>();
                 if (Capture_MI.CaptureType == 0)
                 {
                     _bIsMulCap = true;
@@ -107,6 +109,10 @@ namespace CamScan
                             foreach (string s in listFile)
                             {
                                 AddToList(s);
+                            }
+                            if (_listFilePath != null && lbi.CaptureStyle == LeftBordInfo.CaptureStyleTypes.PdfCapture)
+                            {
+                                _listFilePath.AddRange(listFile);
                             }
                             // 选中这次的全部文件，打印等功能作用于它们
                             foreach (Photo p in _photos)
@@ -189,6 +195,7 @@ namespace CamScan
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
                 uAC.Visibility = Visibility.Collapsed;
+                MergeMulCapture();
             }));
         }
 
@@ -207,7 +214,26 @@ namespace CamScan
                     _wCapture_SC = null;
                 }
                 _bIsMulCap = false;
+                MergeMulCapture();
             }));
+        }
+
+        //连拍结束：各页按 Capture_MI 合并，图片列表中合并后的文件替换各页（同 wMerge）
+        private void MergeMulCapture()
+        {
+            List<string> listPage = _listFilePath;
+            _listFilePath = null;
+            if (listPage == null || listPage.Count == 0)
+                return;
+            List<string> listFile = MutiCaptureImgPro(listPage[0], Capture_MI, new List<string>(listPage));
+            foreach (Photo p in _photos.Where(p => listPage.Contains(p.Path) && !listFile.Contains(p.Path)).ToList())
+            {
+                _photos.Remove(p);
+            }
+            foreach (string s in listFile.Where(s => !listPage.Contains(s)))
+            {
+                AddToList(s);
+            }
         }
 
         //生成存图路径：目录\[方案名\]前缀+日期+条码+序号+扩展名
