@@ -257,7 +257,8 @@ namespace CamScan
         }
 
         /// <summary>
-        /// 打开编号为 devindex 的设备作副头，填写副头分辨率列表（"宽x高"），有选中的 strSubResolution 时用它
+        /// 打开编号为 devindex 的设备作副头，填写副头分辨率列表（"宽x高"），有选中的 strSubResolution 时用它，
+        /// 没有时用设置里的副头分辨率（VI.nSolutionWidth x nSolutionHeight），设备没有该分辨率时不改
         /// </summary>
         public static bool InitVCapture(int devindex)
         {
@@ -277,9 +278,10 @@ namespace CamScan
                 CmmCaptureHelper.GetResolution(handle, i, ref w, ref h, 0);
                 _vresList.Add(w + "x" + h);
             }
-            if (strSubResolution != null && _vresList.Contains(strSubResolution))
+            string strRes = strSubResolution ?? GlobalHelper.g_main.VI.nSolutionWidth + "x" + GlobalHelper.g_main.VI.nSolutionHeight;
+            if (_vresList.Contains(strRes))
             {
-                string[] wh = strSubResolution.Split('x');
+                string[] wh = strRes.Split('x');
                 CmmCaptureHelper.SetResolution(handle, Convert.ToInt32(wh[0]), Convert.ToInt32(wh[1]), 0, 0);
             }
 

@@ -180,6 +180,11 @@ namespace CamScan
                 if (i != CaptureHelper._curDevIndex && CaptureHelper.InitVCapture(i))
                 {
                     _bIsVcapOpen = true;
+                    // 画中画的位置和大小取设置（预览控件坐标）
+                    Canvas.SetLeft(con_vcap, VI.X);
+                    Canvas.SetTop(con_vcap, VI.Y);
+                    con_vcap.Width = VI.Width;
+                    con_vcap.Height = VI.Height;
                     canvas_vcap.Visibility = con_vcap.Visibility = Visibility.Visible;
                     _vcapThread = new Thread(new ThreadStart(vCapDraw));
                     _vcapThread.Start();

@@ -287,15 +287,22 @@ namespace CamScan
             return strPath;
         }
 
-        //副头：打开时取副头当前画面，存在主图旁并加入列表
-        public void SubCapture()
+        //副头：打开时取副头当前画面。vi.IsMeger 时画进主头图像 data（行自下而上）：大小为 con_vcap 在预览上的大小，
+        //同 CaculateCropRect 折算到拍照帧；位置按 PosType，1..8 为上左、上中、上右、中左、中右、下左、下中、下右，
+        //0 为 con_vcap 在预览上的位置。不合并时由 SaveSubCapture 在拍照成功后存在主图旁
+        public void SubCapture(byte[] data, int nWidth, int nHeight, VMInfo vi)
         {
+            _byteSubCapture = null;
             if (!_bIsVcapOpen)
                 return;
 
-            _byteSubCapture = null;
+            double l = 0, t = 0, w = 0, h = 0;
             this.Dispatcher.Invoke(new Action(() =>
             {
+                l = Canvas.GetLeft(con_vcap);
+                t = Canvas.GetTop(con_vcap);
+                w = con_vcap.ActualWidth;
+                h = con_vcap.ActualHeight;
                 BitmapSource bs = CaptureHelper.GetVcapImage();
                 if (bs == null)
                     return;
@@ -307,6 +314,38 @@ namespace CamScan
                 _byteSubCapture = new byte[stride * _nSubCaptureHeight];
                 fcb.CopyPixels(_byteSubCapture, stride, 0);
             }));
+            if (_byteSubCapture == null || !vi.IsMeger)
+                return;
+            byte[] sub = _byteSubCapture;
+            _byteSubCapture = null;
+            if (data == null || CaptureHelper.tempAM <= 0)
+                return;
+
+            // 控件坐标除以 tempAM 为视频坐标，再按 帧宽 / 视频宽 折到拍照帧
+            double sx = nWidth / (CaptureHelper.tempAM * CaptureHelper._mainDevVideoWidth);
+            double sy = nHeight / (CaptureHelper.tempAM * CaptureHelper._mainDevVideoHeigth);
+            int dw = Math.Min((int)(w * sx), nWidth), dh = Math.Min((int)(h * sy), nHeight);
+            int[] col = { 0, 0, 1, 2, 0, 2, 0, 1, 2 }, row = { 0, 0, 0, 0, 1, 1, 2, 2, 2 };
+            bool bPos = vi.PosType >= 1 && vi.PosType <= 8;
+            int x = bPos ? col[vi.PosType] * (nWidth - dw) / 2 : Math.Max(0, Math.Min((int)(l * sx), nWidth - dw));
+            int y = bPos ? row[vi.PosType] * (nHeight - dh) / 2 : Math.Max(0, Math.Min((int)(t * sy), nHeight - dh));
+
+            // 最近邻缩放；x、y 从左上数，两边的缓存行都自下而上
+            int subStride = (_nSubCaptureWidth * 3 + 3) / 4 * 4, dataStride = data.Length / nHeight;
+            for (int r = 0; r < dh; r++)
+            {
+                int src = (_nSubCaptureHeight - 1 - r * _nSubCaptureHeight / dh) * subStride;
+                int dst = (nHeight - 1 - y - r) * dataStride + x * 3;
+                for (int c = 0; c < dw; c++)
+                {
+                    Buffer.BlockCopy(sub, src + c * _nSubCaptureWidth / dw * 3, data, dst + c * 3, 3);
+                }
+            }
+        }
+
+        //不合并的副头画面：拍照成功后存在主图旁并加入列表
+        public void SaveSubCapture()
+        {
             if (_byteSubCapture == null)
                 return;
 

@@ -124,7 +124,6 @@ namespace CamScan
             });
             _threadSound.Start();
             
-            SubCapture();
 
             // bIsSetImgOver works as a busy guard. False means an earlier SetImage has not
             // finished, so null is returned. It is set back to true on both success and failure,
@@ -135,6 +134,7 @@ namespace CamScan
             }
             bIsSetImgOver = false;
 
+            SubCapture(dataBuf, nWidth, nHeight, vi);
             bool isSuccess = CmmImageHelper.SetImage(dataBuf, nWidth, nHeight, 24);
             if (isSuccess)
             {
@@ -577,6 +577,10 @@ namespace CamScan
              
             }
 
+            if (listFileResult.Count > 0)
+            {
+                SaveSubCapture();
+            }
 
             return listFileResult;
         }
