@@ -15,7 +15,7 @@ namespace CamScan
     /// </summary>
     public class CloudHelper
     {
-        private static string baseUrl = "http://203.0.113.10:8000/api2/";
+        private static string baseUrl = "https://203.0.113.10:8000/api2/";
         private static readonly User objUser = new User() { username = "demo.user@company.example", password = "<password>" };
         private static readonly Token objToken = new Token() { token = "" };
         private static readonly string TWO_HYPENS = "--";
@@ -119,7 +119,7 @@ namespace CamScan
         public static void ListAccounts()
         {
             HttpClient httpclient = new HttpClient();
-            string url = baseUrl + "auth-token/";
+            string url = baseUrl + "accounts/";
             RequestHeaders header = new RequestHeaders();
             header.Add("Authorization", "Token " + objToken.token);
             header.Add("Accept", "application/json;indent=4");
@@ -170,7 +170,7 @@ namespace CamScan
             try
             {
                 HttpClient httpclient = new HttpClient();
-                string url = baseUrl + "accounts/userid/";
+                string url = baseUrl + "accounts/";
                 RequestHeaders header = new RequestHeaders();
                 header.Add("Authorization", "Token " + objToken.token);
                 header.Add("Accept", "application/json;indent=4");
@@ -180,7 +180,7 @@ namespace CamScan
                 objUs.password = "<password>";
                 objUs.username = "second.user@company.example";
                 HttpContent content = GetContent<User>(objUs);
-                HttpResponseMessage response = httpclient.Put(url, content);
+                HttpResponseMessage response = httpclient.Put(url + objUs.username + "/", content);
 
 
                 response.EnsureStatusIsSuccessful();
@@ -197,10 +197,10 @@ namespace CamScan
         /// <summary>
         /// 删除一个用户
         /// </summary>
-        public static void DeleteAccount()
+        public static void DeleteAccount(string userId)
         {
             HttpClient httpclient = new HttpClient();
-            string url = baseUrl + "accounts/userid/";
+            string url = baseUrl + "accounts/" + userId + "/";
             RequestHeaders header = new RequestHeaders();
             header.Add("Authorization", "Token " + objToken.token);
             header.Add("Accept", "application/json;indent=4");
@@ -391,6 +391,7 @@ namespace CamScan
             HttpContent hContent = HttpContent.Create(ms.GetBuffer());
 
             HttpResponseMessage response = httpclient.Post(url1, hContent);
+            response.EnsureStatusIsSuccessful();
             Console.WriteLine(response.Content.ReadAsString());
         }
 

@@ -12,14 +12,15 @@ namespace CamScan
     public partial class wCloud : Window
     {
         /// <summary>
-        /// Static, so it survives between dialogs: it changes only when a library button is
-        /// checked, and otherwise keeps the earlier value.
+        /// Static, so the caller reads it after the dialog closes. Each dialog starts it empty, so
+        /// it holds only a library that was checked in this dialog.
         /// </summary>
         public static string strLibID = "";
         public static string strUploadFilePath = "";
         public wCloud(List<ListLibsInfo> myLibs, string strPath)
         {
             InitializeComponent();
+            strLibID = "";
             ShowLibList(myLibs);
             // Set here so the caller gets the passed path even if the user never browses.
             strUploadFilePath = txt_folder.Text = strPath;

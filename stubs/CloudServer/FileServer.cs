@@ -140,8 +140,8 @@ namespace CloudServer
                 case "GET /api2/auth/ping/":
                     Reply(ctx, 200, "pong");
                     break;
-                case "GET /api2/auth-token/":
-                    Reply(ctx, 405, new { detail = "Method \"GET\" not allowed." });
+                case "GET /api2/accounts/":
+                    Reply(ctx, 200, accounts.Keys.Select(a => new { email = a }));
                     break;
                 case "GET /api2/account/info/":
                     Reply(ctx, 200, new { email = user, usage = mine.Sum(r => r.Files.Values.Sum(f => (long)f.Length)), total = -2 });

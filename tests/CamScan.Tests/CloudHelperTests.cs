@@ -57,6 +57,19 @@ namespace CamScan.Tests
         }
 
         [Fact]
+        public void CreateAndDeleteAccount_TargetTheNamedUser()
+        {
+            Assert.True(CloudHelper.PingApi(url));
+            Assert.True(CloudHelper.GetToken("scan@example.com", "secret"));
+
+            Assert.True(CloudHelper.CreateAccount());
+            Assert.True(CloudHelper.GetToken("second.user@company.example", "<password>"));
+
+            CloudHelper.DeleteAccount("second.user@company.example");
+            Assert.False(CloudHelper.GetToken("second.user@company.example", "<password>"));
+        }
+
+        [Fact]
         public void GetToken_WrongPassword_IsFalse()
         {
             Assert.True(CloudHelper.PingApi(url));
