@@ -437,9 +437,9 @@ namespace CamScan
 
 
         /// <summary>
-        /// Every file in PlanInfo is parsed, whatever its extension. One file that lacks a required
-        /// element, or holds a non-numeric value, throws out of the loop. Plans added before that
-        /// file stay in ListBTI and the rest are skipped. A missing PlanInfo directory also throws.
+        /// Every file in PlanInfo is parsed, whatever its extension. A file that cannot be read, lacks
+        /// a required element, or holds a non-numeric value is logged and skipped, and the other
+        /// plans still load. A missing PlanInfo directory throws.
         /// </summary>
         public void readPlanXML()
         {
@@ -447,383 +447,390 @@ namespace CamScan
             DirectoryInfo folder = new DirectoryInfo(xmlfile);
             foreach (FileInfo file in folder.GetFiles())
             {
-
-                ButtonInfo BTI = new ButtonInfo();
-                BTI.strXMLPath = file.FullName;
-
-                BTI.DI = new DevInfo();
-                BTI.LBI = new LeftBordInfo();
-                BTI.MI = new MergerInfo();
-                BTI.SI = new SaveInfo();
-                BTI.RI = new RcoInfo();
-                BTI.IPI = new ImgProInfo();
-
-                BTI.LI = new LoginInfo();
-
-                XmlDocument xml = new XmlDocument();
-                xml.Load(file.FullName);
-
-                // An absent ID becomes 0, so several plans without IDs share the same value.
-                if (xml.DocumentElement["State"].HasAttribute("ID"))
+                try
                 {
-                    int nTemp = Convert.ToInt32(xml.DocumentElement["State"].Attributes["ID"].Value);
-                    BTI.ID = nTemp;
 
-                }
-                else
-                {
-                    BTI.ID = 0;
-                }
+                    ButtonInfo BTI = new ButtonInfo();
+                    BTI.strXMLPath = file.FullName;
 
-                if (xml.DocumentElement["State"].HasAttribute("nSelectedID"))
-                {
-                    int nTemp = Convert.ToInt32(xml.DocumentElement["State"].Attributes["nSelectedID"].Value);
-                    BTI.nIsSelectedID = nTemp;
+                    BTI.DI = new DevInfo();
+                    BTI.LBI = new LeftBordInfo();
+                    BTI.MI = new MergerInfo();
+                    BTI.SI = new SaveInfo();
+                    BTI.RI = new RcoInfo();
+                    BTI.IPI = new ImgProInfo();
 
-                }
-                else
-                {
-                    BTI.nIsSelectedID = 0;
-                }
+                    BTI.LI = new LoginInfo();
 
-                //效果名
-                if ((xml.DocumentElement["CapName"].HasAttribute("CN")) && (xml.DocumentElement["CapName"].HasAttribute("EN")))
-                {
-                    // The display name is fixed from the language active at load time. The CN and
-                    // EN names are both kept.
-                    BTI.strLanguage = Common.CurrentLanguageFile;
-                    BTI.Name_CN = xml.DocumentElement["CapName"].Attributes["CN"].Value;
-                    BTI.Name_EN = xml.DocumentElement["CapName"].Attributes["EN"].Value;
+                    XmlDocument xml = new XmlDocument();
+                    xml.Load(file.FullName);
 
-                    string strLang = BTI.strLanguage;
-                    // The Chinese name is picked only when the language file name contains
-                    // "_CN.xaml" after its first character, for example "Lang_CN.xaml". Any other
-                    // file gets the English name.
-                    if (strLang.IndexOf("_CN.xaml") > 0)
+                    // An absent ID becomes 0, so several plans without IDs share the same value.
+                    if (xml.DocumentElement["State"].HasAttribute("ID"))
                     {
-                        BTI.EffecName = BTI.Name_CN;
+                        int nTemp = Convert.ToInt32(xml.DocumentElement["State"].Attributes["ID"].Value);
+                        BTI.ID = nTemp;
+
                     }
                     else
                     {
-                        BTI.EffecName = BTI.Name_EN;
+                        BTI.ID = 0;
                     }
-                }
-                else
-                {
-                    BTI.EffecName = "Capture";
-                }
 
-                //效果图片
-                if (xml.DocumentElement["Icon"].HasAttribute("path"))
-                {
-                    // The icon path is relative to PlanImgs. A missing file falls back to
-                    // capDefault.png, and that default is not checked for existence.
-                    string strTemp = AppDomain.CurrentDomain.BaseDirectory + "\\PlanImgs\\" + xml.DocumentElement["Icon"].Attributes["path"].Value;
-                    if (File.Exists(strTemp))
+                    if (xml.DocumentElement["State"].HasAttribute("nSelectedID"))
                     {
-                        BTI.Path = strTemp;
+                        int nTemp = Convert.ToInt32(xml.DocumentElement["State"].Attributes["nSelectedID"].Value);
+                        BTI.nIsSelectedID = nTemp;
+
+                    }
+                    else
+                    {
+                        BTI.nIsSelectedID = 0;
+                    }
+
+                    //效果名
+                    if ((xml.DocumentElement["CapName"].HasAttribute("CN")) && (xml.DocumentElement["CapName"].HasAttribute("EN")))
+                    {
+                        // The display name is fixed from the language active at load time. The CN and
+                        // EN names are both kept.
+                        BTI.strLanguage = Common.CurrentLanguageFile;
+                        BTI.Name_CN = xml.DocumentElement["CapName"].Attributes["CN"].Value;
+                        BTI.Name_EN = xml.DocumentElement["CapName"].Attributes["EN"].Value;
+
+                        string strLang = BTI.strLanguage;
+                        // The Chinese name is picked only when the language file name contains
+                        // "_CN.xaml" after its first character, for example "Lang_CN.xaml". Any other
+                        // file gets the English name.
+                        if (strLang.IndexOf("_CN.xaml") > 0)
+                        {
+                            BTI.EffecName = BTI.Name_CN;
+                        }
+                        else
+                        {
+                            BTI.EffecName = BTI.Name_EN;
+                        }
+                    }
+                    else
+                    {
+                        BTI.EffecName = "Capture";
+                    }
+
+                    //效果图片
+                    if (xml.DocumentElement["Icon"].HasAttribute("path"))
+                    {
+                        // The icon path is relative to PlanImgs. A missing file falls back to
+                        // capDefault.png, and that default is not checked for existence.
+                        string strTemp = AppDomain.CurrentDomain.BaseDirectory + "\\PlanImgs\\" + xml.DocumentElement["Icon"].Attributes["path"].Value;
+                        if (File.Exists(strTemp))
+                        {
+                            BTI.Path = strTemp;
+                        }
+                        else
+                        {
+                            BTI.Path = AppDomain.CurrentDomain.BaseDirectory + "\\PlanImgs\\capDefault.png";
+                        }
+
                     }
                     else
                     {
                         BTI.Path = AppDomain.CurrentDomain.BaseDirectory + "\\PlanImgs\\capDefault.png";
                     }
 
-                }
-                else
-                {
-                    BTI.Path = AppDomain.CurrentDomain.BaseDirectory + "\\PlanImgs\\capDefault.png";
-                }
-
-                //效果提示
-                if ((xml.DocumentElement["CapTips"].HasAttribute("CN")) && (xml.DocumentElement["CapTips"].HasAttribute("EN")))
-                {
-                    BTI.strLanguage = Common.CurrentLanguageFile;
-                    BTI.Tips_CN = xml.DocumentElement["CapTips"].Attributes["CN"].Value;
-                    BTI.Tips_EN = xml.DocumentElement["CapTips"].Attributes["EN"].Value;
-
-                    if (BTI.strLanguage.IndexOf("_CN.xaml") > 0)
+                    //效果提示
+                    if ((xml.DocumentElement["CapTips"].HasAttribute("CN")) && (xml.DocumentElement["CapTips"].HasAttribute("EN")))
                     {
-                        BTI.EffectTips = BTI.Tips_CN;
+                        BTI.strLanguage = Common.CurrentLanguageFile;
+                        BTI.Tips_CN = xml.DocumentElement["CapTips"].Attributes["CN"].Value;
+                        BTI.Tips_EN = xml.DocumentElement["CapTips"].Attributes["EN"].Value;
+
+                        if (BTI.strLanguage.IndexOf("_CN.xaml") > 0)
+                        {
+                            BTI.EffectTips = BTI.Tips_CN;
+                        }
+                        else
+                        {
+                            BTI.EffectTips = BTI.Tips_EN;
+                        }
                     }
                     else
                     {
                         BTI.EffectTips = BTI.Tips_EN;
                     }
-                }
-                else
-                {
-                    BTI.EffectTips = BTI.Tips_EN;
-                }
 
-                if (xml.DocumentElement["FunType"].HasAttribute("id"))
-                {
-                    BTI.FunType = Convert.ToInt32(xml.DocumentElement["FunType"].Attributes["id"].Value);
-                }
-                else
-                {
-                    BTI.FunType = SpecialControl;
-                }
-                if (xml.DocumentElement["Dev"].HasAttribute("PhotoModel"))
-                {
-                    BTI.DI.PhotoModel = Convert.ToInt32(xml.DocumentElement["Dev"].Attributes["PhotoModel"].Value);
-                }
-                else
-                {
-                    BTI.DI.PhotoModel = SpecialControl;
-                }
-                if (xml.DocumentElement["LeftBordInfo"].HasAttribute("skew"))
-                {
-                    BTI.LBI.Skew = Convert.ToInt32(xml.DocumentElement["LeftBordInfo"].Attributes["skew"].Value);
-                }
-                else
-                {
-                    BTI.LBI.Skew = SpecialControl;
-                }
-                if (xml.DocumentElement["LeftBordInfo"].HasAttribute("captureStyle"))
-                {
-                    BTI.LBI.CaptureStyle = Convert.ToInt32(xml.DocumentElement["LeftBordInfo"].Attributes["captureStyle"].Value);
-                }
-                else
-                {
-                    BTI.LBI.CaptureStyle = SpecialControl;
-                }
-                if (xml.DocumentElement["LeftBordInfo"].HasAttribute("exp"))
-                {
-                    BTI.LBI.Exp = Convert.ToInt32(xml.DocumentElement["LeftBordInfo"].Attributes["exp"].Value);
-                }
-                else
-                {
-                    BTI.LBI.Exp = SpecialControl;
-                }
-                if (xml.DocumentElement["LeftBordInfo"].HasAttribute("captureSize"))
-                {
-                    BTI.LBI.CaptureSize = Convert.ToInt32(xml.DocumentElement["LeftBordInfo"].Attributes["captureSize"].Value);
-                }
-                else
-                {
-                    BTI.LBI.CaptureSize = SpecialControl;
-                }
-                if (xml.DocumentElement["Merger"].HasAttribute("CaptureType"))
-                {
-                    BTI.MI.CaptureType = Convert.ToInt32(xml.DocumentElement["Merger"].Attributes["CaptureType"].Value);
-                }
-                else
-                {
-                    BTI.MI.CaptureType = SpecialControl;
-                }
-                if (xml.DocumentElement["Merger"].HasAttribute("Sec"))
-                {
-                    BTI.MI.Sec = Convert.ToInt32(xml.DocumentElement["Merger"].Attributes["Sec"].Value);
-                }
-                else
-                {
-                    BTI.MI.Sec = SpecialControl;
-                }
-                if (xml.DocumentElement["Merger"].HasAttribute("Sensitivity"))
-                {
-                    BTI.MI.Sensitivity = Convert.ToInt32(xml.DocumentElement["Merger"].Attributes["Sensitivity"].Value);
-                }
-                else
-                {
-                    BTI.MI.Sensitivity = SpecialControl;
-                }
-                if (xml.DocumentElement["Merger"].HasAttribute("OpenAF"))
-                {
-                    BTI.MI.OpenAF = Convert.ToInt32(xml.DocumentElement["Merger"].Attributes["OpenAF"].Value.ToLower());
-                }
-                else
-                {
-                    BTI.MI.OpenAF = SpecialControl;
-                }
-                if (xml.DocumentElement["Merger"].HasAttribute("MergerType"))
-                {
-                    BTI.MI.MergerType = Convert.ToInt32(xml.DocumentElement["Merger"].Attributes["MergerType"].Value);
-                }
-                else
-                {
-                    BTI.MI.MergerType = SpecialControl;
-                }
+                    if (xml.DocumentElement["FunType"].HasAttribute("id"))
+                    {
+                        BTI.FunType = Convert.ToInt32(xml.DocumentElement["FunType"].Attributes["id"].Value);
+                    }
+                    else
+                    {
+                        BTI.FunType = SpecialControl;
+                    }
+                    if (xml.DocumentElement["Dev"].HasAttribute("PhotoModel"))
+                    {
+                        BTI.DI.PhotoModel = Convert.ToInt32(xml.DocumentElement["Dev"].Attributes["PhotoModel"].Value);
+                    }
+                    else
+                    {
+                        BTI.DI.PhotoModel = SpecialControl;
+                    }
+                    if (xml.DocumentElement["LeftBordInfo"].HasAttribute("skew"))
+                    {
+                        BTI.LBI.Skew = Convert.ToInt32(xml.DocumentElement["LeftBordInfo"].Attributes["skew"].Value);
+                    }
+                    else
+                    {
+                        BTI.LBI.Skew = SpecialControl;
+                    }
+                    if (xml.DocumentElement["LeftBordInfo"].HasAttribute("captureStyle"))
+                    {
+                        BTI.LBI.CaptureStyle = Convert.ToInt32(xml.DocumentElement["LeftBordInfo"].Attributes["captureStyle"].Value);
+                    }
+                    else
+                    {
+                        BTI.LBI.CaptureStyle = SpecialControl;
+                    }
+                    if (xml.DocumentElement["LeftBordInfo"].HasAttribute("exp"))
+                    {
+                        BTI.LBI.Exp = Convert.ToInt32(xml.DocumentElement["LeftBordInfo"].Attributes["exp"].Value);
+                    }
+                    else
+                    {
+                        BTI.LBI.Exp = SpecialControl;
+                    }
+                    if (xml.DocumentElement["LeftBordInfo"].HasAttribute("captureSize"))
+                    {
+                        BTI.LBI.CaptureSize = Convert.ToInt32(xml.DocumentElement["LeftBordInfo"].Attributes["captureSize"].Value);
+                    }
+                    else
+                    {
+                        BTI.LBI.CaptureSize = SpecialControl;
+                    }
+                    if (xml.DocumentElement["Merger"].HasAttribute("CaptureType"))
+                    {
+                        BTI.MI.CaptureType = Convert.ToInt32(xml.DocumentElement["Merger"].Attributes["CaptureType"].Value);
+                    }
+                    else
+                    {
+                        BTI.MI.CaptureType = SpecialControl;
+                    }
+                    if (xml.DocumentElement["Merger"].HasAttribute("Sec"))
+                    {
+                        BTI.MI.Sec = Convert.ToInt32(xml.DocumentElement["Merger"].Attributes["Sec"].Value);
+                    }
+                    else
+                    {
+                        BTI.MI.Sec = SpecialControl;
+                    }
+                    if (xml.DocumentElement["Merger"].HasAttribute("Sensitivity"))
+                    {
+                        BTI.MI.Sensitivity = Convert.ToInt32(xml.DocumentElement["Merger"].Attributes["Sensitivity"].Value);
+                    }
+                    else
+                    {
+                        BTI.MI.Sensitivity = SpecialControl;
+                    }
+                    if (xml.DocumentElement["Merger"].HasAttribute("OpenAF"))
+                    {
+                        BTI.MI.OpenAF = Convert.ToInt32(xml.DocumentElement["Merger"].Attributes["OpenAF"].Value.ToLower());
+                    }
+                    else
+                    {
+                        BTI.MI.OpenAF = SpecialControl;
+                    }
+                    if (xml.DocumentElement["Merger"].HasAttribute("MergerType"))
+                    {
+                        BTI.MI.MergerType = Convert.ToInt32(xml.DocumentElement["Merger"].Attributes["MergerType"].Value);
+                    }
+                    else
+                    {
+                        BTI.MI.MergerType = SpecialControl;
+                    }
 
-                //添加读取方式拼接时的拼接类型
-                if (xml.DocumentElement["Merger"].HasAttribute("FileMergerType"))
-                {
-                    BTI.MI.FileMergeType = Convert.ToInt32(xml.DocumentElement["Merger"].Attributes["FileMergerType"].Value);
-                }
-                else
-                {
-                    BTI.MI.FileMergeType = SpecialControl;
-                }
-                if (xml.DocumentElement["SaveFile"].HasAttribute("Proix"))
-                {
-                    BTI.SI.Proix = xml.DocumentElement["SaveFile"].Attributes["Proix"].Value;
-                }
-                else
-                {
-                    BTI.SI.Proix = null;
-                }
-                if (xml.DocumentElement["SaveFile"].HasAttribute("Barcode"))
-                {
-                    BTI.SI.Barcode = Convert.ToInt32(xml.DocumentElement["SaveFile"].Attributes["Barcode"].Value);
-                }
-                else
-                {
-                    BTI.SI.Barcode = SpecialControl;
-                }
-                if (xml.DocumentElement["SaveFile"].HasAttribute("SN"))
-                {
-                    BTI.SI.SN = Convert.ToInt32(xml.DocumentElement["SaveFile"].Attributes["SN"].Value);
-                }
-                else
-                {
-                    BTI.SI.SN = SpecialControl;
-                }
-                if (xml.DocumentElement["SaveFile"].HasAttribute("Data"))
-                {
-                    BTI.SI.Data = Convert.ToInt32(xml.DocumentElement["SaveFile"].Attributes["Data"].Value);
-                }
-                else
-                {
-                    BTI.SI.Data = SpecialControl;
-                }
+                    //添加读取方式拼接时的拼接类型
+                    if (xml.DocumentElement["Merger"].HasAttribute("FileMergerType"))
+                    {
+                        BTI.MI.FileMergeType = Convert.ToInt32(xml.DocumentElement["Merger"].Attributes["FileMergerType"].Value);
+                    }
+                    else
+                    {
+                        BTI.MI.FileMergeType = SpecialControl;
+                    }
+                    if (xml.DocumentElement["SaveFile"].HasAttribute("Proix"))
+                    {
+                        BTI.SI.Proix = xml.DocumentElement["SaveFile"].Attributes["Proix"].Value;
+                    }
+                    else
+                    {
+                        BTI.SI.Proix = null;
+                    }
+                    if (xml.DocumentElement["SaveFile"].HasAttribute("Barcode"))
+                    {
+                        BTI.SI.Barcode = Convert.ToInt32(xml.DocumentElement["SaveFile"].Attributes["Barcode"].Value);
+                    }
+                    else
+                    {
+                        BTI.SI.Barcode = SpecialControl;
+                    }
+                    if (xml.DocumentElement["SaveFile"].HasAttribute("SN"))
+                    {
+                        BTI.SI.SN = Convert.ToInt32(xml.DocumentElement["SaveFile"].Attributes["SN"].Value);
+                    }
+                    else
+                    {
+                        BTI.SI.SN = SpecialControl;
+                    }
+                    if (xml.DocumentElement["SaveFile"].HasAttribute("Data"))
+                    {
+                        BTI.SI.Data = Convert.ToInt32(xml.DocumentElement["SaveFile"].Attributes["Data"].Value);
+                    }
+                    else
+                    {
+                        BTI.SI.Data = SpecialControl;
+                    }
 
-                BTI.SI.Folder = null;
+                    BTI.SI.Folder = null;
 
-                if (xml.DocumentElement["RI"].HasAttribute("RcoType"))
-                {
-                    BTI.RI.RcoType = Convert.ToInt32(xml.DocumentElement["RI"].Attributes["RcoType"].Value);
-                }
-                else
-                {
-                    BTI.RI.RcoType = SpecialControl;
-                }
-                if (xml.DocumentElement["RI"].HasAttribute("PassportType"))
-                {
-                    BTI.RI.PassportType = Convert.ToInt32(xml.DocumentElement["RI"].Attributes["PassportType"].Value);
-                }
-                else
-                {
-                    BTI.RI.PassportType = SpecialControl;
-                }
-                if (xml.DocumentElement["RI"].HasAttribute("OcrType"))
-                {
-                    BTI.RI.OcrType = Convert.ToInt32(xml.DocumentElement["RI"].Attributes["OcrType"].Value);
-                }
-                else
-                {
-                    BTI.RI.OcrType = SpecialControl;
-                }
+                    if (xml.DocumentElement["RI"].HasAttribute("RcoType"))
+                    {
+                        BTI.RI.RcoType = Convert.ToInt32(xml.DocumentElement["RI"].Attributes["RcoType"].Value);
+                    }
+                    else
+                    {
+                        BTI.RI.RcoType = SpecialControl;
+                    }
+                    if (xml.DocumentElement["RI"].HasAttribute("PassportType"))
+                    {
+                        BTI.RI.PassportType = Convert.ToInt32(xml.DocumentElement["RI"].Attributes["PassportType"].Value);
+                    }
+                    else
+                    {
+                        BTI.RI.PassportType = SpecialControl;
+                    }
+                    if (xml.DocumentElement["RI"].HasAttribute("OcrType"))
+                    {
+                        BTI.RI.OcrType = Convert.ToInt32(xml.DocumentElement["RI"].Attributes["OcrType"].Value);
+                    }
+                    else
+                    {
+                        BTI.RI.OcrType = SpecialControl;
+                    }
 
-                if (xml.DocumentElement["ImgPro"].HasAttribute("Type"))
-                {
-                    BTI.IPI.Type = Convert.ToInt32(xml.DocumentElement["ImgPro"].Attributes["Type"].Value);
-                }
-                else
-                {
-                    BTI.IPI.Type = SpecialControl;
-                }
-                if (xml.DocumentElement["ImgPro"].HasAttribute("Format"))
-                {
-                    BTI.IPI.Format = Convert.ToInt32(xml.DocumentElement["ImgPro"].Attributes["Format"].Value);
-                }
-                else
-                {
-                    BTI.IPI.Format = SpecialControl;
-                }
-                if (xml.DocumentElement["ImgPro"].HasAttribute("JPGP"))
-                {
-                    BTI.IPI.JpgP = Convert.ToInt32(xml.DocumentElement["ImgPro"].Attributes["JPGP"].Value);
-                }
-                else
-                {
-                    BTI.IPI.JpgP = SpecialControl;
-                }
-                if (xml.DocumentElement["ImgPro"].HasAttribute("Word"))
-                {
-                    BTI.IPI.Word = Convert.ToInt32(xml.DocumentElement["ImgPro"].Attributes["Word"].Value);
-                }
-                else
-                {
-                    BTI.IPI.Word = SpecialControl;
-                }
-                if (xml.DocumentElement["ImgPro"].HasAttribute("Font"))
-                {
-                    BTI.IPI.Font = Convert.ToInt32(xml.DocumentElement["ImgPro"].Attributes["Font"].Value);
-                }
-                else
-                {
-                    BTI.IPI.Font = SpecialControl;
-                }
-                if (xml.DocumentElement["ImgPro"].HasAttribute("Bk"))
-                {
-                    BTI.IPI.Bk = Convert.ToInt32(xml.DocumentElement["ImgPro"].Attributes["Bk"].Value);
-                }
-                else
-                {
-                    BTI.IPI.Bk = SpecialControl;
-                }
-                if (xml.DocumentElement["ImgPro"].HasAttribute("Noisy"))
-                {
-                    BTI.IPI.Noisy = Convert.ToInt32(xml.DocumentElement["ImgPro"].Attributes["Noisy"].Value);
-                }
-                else
-                {
-                    BTI.IPI.Noisy = SpecialControl;
-                }
-                if (xml.DocumentElement["ImgPro"].HasAttribute("Distort"))
-                {
-                    BTI.IPI.Distort = Convert.ToInt32(xml.DocumentElement["ImgPro"].Attributes["Distort"].Value);
-                }
-                else
-                {
-                    BTI.IPI.Distort = SpecialControl;
-                }
-                if (xml.DocumentElement["ImgPro"].HasAttribute("FontHV"))
-                {
-                    BTI.IPI.FontHV = Convert.ToInt32(xml.DocumentElement["ImgPro"].Attributes["FontHV"].Value);
-                }
-                else
-                {
-                    BTI.IPI.FontHV = SpecialControl;
-                }
-                if (xml.DocumentElement["ImgPro"].HasAttribute("AdjustSkew"))
-                {
-                    BTI.IPI.AdjustSkew = Convert.ToInt32(xml.DocumentElement["ImgPro"].Attributes["AdjustSkew"].Value);
-                }
-                else
-                {
-                    BTI.IPI.AdjustSkew = SpecialControl;
-                }
-                if (xml.DocumentElement["ImgPro"].HasAttribute("WM"))
-                {
-                    BTI.IPI.WM = Convert.ToInt32(xml.DocumentElement["ImgPro"].Attributes["WM"].Value);
-                }
-                else
-                {
-                    BTI.IPI.WM = 0;
-                }
+                    if (xml.DocumentElement["ImgPro"].HasAttribute("Type"))
+                    {
+                        BTI.IPI.Type = Convert.ToInt32(xml.DocumentElement["ImgPro"].Attributes["Type"].Value);
+                    }
+                    else
+                    {
+                        BTI.IPI.Type = SpecialControl;
+                    }
+                    if (xml.DocumentElement["ImgPro"].HasAttribute("Format"))
+                    {
+                        BTI.IPI.Format = Convert.ToInt32(xml.DocumentElement["ImgPro"].Attributes["Format"].Value);
+                    }
+                    else
+                    {
+                        BTI.IPI.Format = SpecialControl;
+                    }
+                    if (xml.DocumentElement["ImgPro"].HasAttribute("JPGP"))
+                    {
+                        BTI.IPI.JpgP = Convert.ToInt32(xml.DocumentElement["ImgPro"].Attributes["JPGP"].Value);
+                    }
+                    else
+                    {
+                        BTI.IPI.JpgP = SpecialControl;
+                    }
+                    if (xml.DocumentElement["ImgPro"].HasAttribute("Word"))
+                    {
+                        BTI.IPI.Word = Convert.ToInt32(xml.DocumentElement["ImgPro"].Attributes["Word"].Value);
+                    }
+                    else
+                    {
+                        BTI.IPI.Word = SpecialControl;
+                    }
+                    if (xml.DocumentElement["ImgPro"].HasAttribute("Font"))
+                    {
+                        BTI.IPI.Font = Convert.ToInt32(xml.DocumentElement["ImgPro"].Attributes["Font"].Value);
+                    }
+                    else
+                    {
+                        BTI.IPI.Font = SpecialControl;
+                    }
+                    if (xml.DocumentElement["ImgPro"].HasAttribute("Bk"))
+                    {
+                        BTI.IPI.Bk = Convert.ToInt32(xml.DocumentElement["ImgPro"].Attributes["Bk"].Value);
+                    }
+                    else
+                    {
+                        BTI.IPI.Bk = SpecialControl;
+                    }
+                    if (xml.DocumentElement["ImgPro"].HasAttribute("Noisy"))
+                    {
+                        BTI.IPI.Noisy = Convert.ToInt32(xml.DocumentElement["ImgPro"].Attributes["Noisy"].Value);
+                    }
+                    else
+                    {
+                        BTI.IPI.Noisy = SpecialControl;
+                    }
+                    if (xml.DocumentElement["ImgPro"].HasAttribute("Distort"))
+                    {
+                        BTI.IPI.Distort = Convert.ToInt32(xml.DocumentElement["ImgPro"].Attributes["Distort"].Value);
+                    }
+                    else
+                    {
+                        BTI.IPI.Distort = SpecialControl;
+                    }
+                    if (xml.DocumentElement["ImgPro"].HasAttribute("FontHV"))
+                    {
+                        BTI.IPI.FontHV = Convert.ToInt32(xml.DocumentElement["ImgPro"].Attributes["FontHV"].Value);
+                    }
+                    else
+                    {
+                        BTI.IPI.FontHV = SpecialControl;
+                    }
+                    if (xml.DocumentElement["ImgPro"].HasAttribute("AdjustSkew"))
+                    {
+                        BTI.IPI.AdjustSkew = Convert.ToInt32(xml.DocumentElement["ImgPro"].Attributes["AdjustSkew"].Value);
+                    }
+                    else
+                    {
+                        BTI.IPI.AdjustSkew = SpecialControl;
+                    }
+                    if (xml.DocumentElement["ImgPro"].HasAttribute("WM"))
+                    {
+                        BTI.IPI.WM = Convert.ToInt32(xml.DocumentElement["ImgPro"].Attributes["WM"].Value);
+                    }
+                    else
+                    {
+                        BTI.IPI.WM = 0;
+                    }
 
-                // An absent isSelected means the plan is not preselected.
-                if (xml.DocumentElement["State"].HasAttribute("isSelected"))
-                {
-                    bool IsSelected = Convert.ToBoolean(xml.DocumentElement["State"].Attributes["isSelected"].Value.ToLower());
-                    BTI.IsSelected = IsSelected;
-                }
-                else
-                {
-                    BTI.IsSelected = false;
-                }
+                    // An absent isSelected means the plan is not preselected.
+                    if (xml.DocumentElement["State"].HasAttribute("isSelected"))
+                    {
+                        bool IsSelected = Convert.ToBoolean(xml.DocumentElement["State"].Attributes["isSelected"].Value.ToLower());
+                        BTI.IsSelected = IsSelected;
+                    }
+                    else
+                    {
+                        BTI.IsSelected = false;
+                    }
 
-                // Only the first 10 selected plans, in GetFiles order, go into SelBTI. Any further
-                // selected plan still appears in ListBTI. GetFiles does not guarantee any
-                // particular order.
-                if (BTI.IsSelected && SelBTI.Count < 10)
-                {
-                    SelBTI.Add(BTI);
-                }
+                    // Only the first 10 selected plans, in GetFiles order, go into SelBTI. Any further
+                    // selected plan still appears in ListBTI. GetFiles does not guarantee any
+                    // particular order.
+                    if (BTI.IsSelected && SelBTI.Count < 10)
+                    {
+                        SelBTI.Add(BTI);
+                    }
 
 
-                // Every plan, selected or not, goes into ListBTI.
-                ListBTI.Add(BTI);
+                    // Every plan, selected or not, goes into ListBTI.
+                    ListBTI.Add(BTI);
+                }
+                catch (Exception ex)
+                {
+                    LogHelper.WriteErrorLog("读取方案出错：" + file.Name + " " + ex.Message);
+                }
             }
         }
 

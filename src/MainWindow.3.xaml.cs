@@ -49,18 +49,20 @@ namespace CamScan
                             System.Drawing.Image img = null;
                             try
                             {
-                                // If the image cannot be loaded, the method returns before either
-                                // branch, so the size label keeps its previous text.
+                                // If the image cannot be loaded, the size text is hidden.
                                 img = new Bitmap(path);
                             }
                             catch (Exception e)
                             {
                                 img = null;
+                                text_size.Visibility = Visibility.Hidden;
+                                tb_size.Text = "";
                                 return;
                             }
                             text_size.Visibility = Visibility.Visible;
                             // The text reads like "2480X3508 ; 812Kb".
                             tb_size.Text = img.Width + "X" + img.Height + " ; " + size + "Kb";
+                            img.Dispose();
                             return;
                         }
 
@@ -258,9 +260,11 @@ namespace CamScan
             try
             {
                 RegistryKey localmachine = Registry.LocalMachine;
-                RegistryKey key = localmachine.OpenSubKey(path);
-                // Any failure, including a missing key or value, gives "".
-                result = key.GetValue(name).ToString();
+                using (RegistryKey key = localmachine.OpenSubKey(path))
+                {
+                    // Any failure, including a missing key or value, gives "".
+                    result = key.GetValue(name).ToString();
+                }
             }
             catch (Exception ep)
             {
@@ -528,8 +532,8 @@ namespace CamScan
                         }
                     }
 
-                    // Returning 1 keeps the handled hotkey from reaching other windows. Returning
-                    // 0 at the end lets the key through.
+                    // Returning 1 keeps the handled hotkey from reaching other windows. Passing it
+                    // to the next hook at the end lets the key through.
                     return 1;
                 }
 
@@ -681,7 +685,7 @@ namespace CamScan
                 }
             }
             //否则就进入系统消息队列
-            return 0;
+            return CallNextHookEx(hKeyBoardHook, nCode, wParam, lParam);
         }
         #endregion 快捷键
 
@@ -887,13 +891,14 @@ namespace CamScan
                     label_DeviceName.Content = content;
                     label_DeviceName.ToolTip = strDispalyName.ToString();
                 }
-                // ShowCapture(1) runs whether or not OpenDev succeeded. Any exception in this
-                // handler is swallowed.
+                // ShowCapture(1) runs whether or not OpenDev succeeded. An exception in this
+                // handler is logged and shown.
                 ShowCapture(1);
             }
             catch (Exception ep)
             {
-
+                LogHelper.WriteErrorLog("切换摄像头出错：" + ep.Message);
+                new win_Tip(Application.Current.Resources["string_main_NoVideoFaile_Plans"] as string).Show();
             }
         }
 

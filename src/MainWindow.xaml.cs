@@ -407,8 +407,8 @@ namespace CamScan
                         if (myRotatedBitmapSource.Source != null)
                         {
                             myRotatedBitmapSource.EndInit();
+                            this.img_capture_video.Source = myRotatedBitmapSource;
                         }
-                        this.img_capture_video.Source = myRotatedBitmapSource;
 
                         if (CaptureHelper._lbi != null)
                         {
@@ -467,8 +467,11 @@ namespace CamScan
                         myRotatedBitmapSource.BeginInit();
                         myRotatedBitmapSource.Source = CaptureHelper.GetVcapImage();
                         myRotatedBitmapSource.Transform = flipYTransform;
-                        myRotatedBitmapSource.EndInit();
-                        this.grid_vcap.Background = new ImageBrush(myRotatedBitmapSource);
+                        if (myRotatedBitmapSource.Source != null)
+                        {
+                            myRotatedBitmapSource.EndInit();
+                            this.grid_vcap.Background = new ImageBrush(myRotatedBitmapSource);
+                        }
                         GC.Collect();
                     }));
                     CaptureHelper._newVCap = false;
@@ -653,8 +656,8 @@ namespace CamScan
                 LogHelper.WriteLog("初始化设备失败");
                 return false;
             }
-            // Returns false only when InitCapture fails; if RunCamera fails the method still
-            // returns true but no draw thread is started.
+            // Returns false when InitCapture or RunCamera fails; only a running camera gets the
+            // draw thread.
             if (CaptureHelper.RunCamera() == true)
             {
                 LogHelper.WriteLog("开启设备成功，准备开启绘图和机身按键检测2个线程");
@@ -671,6 +674,11 @@ namespace CamScan
 
                 _drawThread = new System.Threading.Thread(new System.Threading.ThreadStart(DrawCapture));
                 _drawThread.Start();
+            }
+            else
+            {
+                LogHelper.WriteLog("开启设备失败");
+                return false;
             }
 
             return true;

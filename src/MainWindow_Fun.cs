@@ -35,16 +35,15 @@ namespace CamScan
 
 
             // Polls every 20 ms for the device callback to set isCapPicSucess; after 500 polls
-            // (about 10 s) the flag is forced true and the method continues with whatever frame
-            // data is present.
+            // (about 10 s) no frame has come and the method gives up with an empty list, so no
+            // blank image is saved.
             while (true)
             {
                 if (nCapWaitIndex == 500)
                 {
                     LogHelper.WriteLog("等待回传:"+nCapWaitIndex);
                     nCapWaitIndex = 0;
-                    CaptureHelper.isCapPicSucess = true;
-                    break;
+                    return listFileResult;
                 }
 
                 if (CaptureHelper.isCapPicSucess == false)
@@ -116,7 +115,7 @@ namespace CamScan
             _threadSound = new Thread(() =>
             {
                 CaptureSound();
-                if (_threadSound != null)
+                if (_threadSound == Thread.CurrentThread)
                 {
                     _threadSound.Abort();
                     _threadSound = null;
@@ -213,7 +212,8 @@ namespace CamScan
             LogHelper.WriteLog("设置图像处理");
 
             // bIsProcessImgOver is the same kind of guard for ProcessImage. The loop below retries
-            // up to 150 times with a 20 ms pause (about 3 s) before giving up with null.
+            // up to 150 times with a 20 ms pause (about 3 s) before giving up with null; giving up
+            // or an exception sets the guard back to true, so later captures are not blocked.
             if (bIsProcessImgOver == false)
             {
                 LogHelper.WriteLog("上一次图像处理没有结束，跳出");
@@ -228,6 +228,7 @@ namespace CamScan
                     if (i == 150)
                     {
                         LogHelper.WriteLog("设置图像处理卡住，跳出");
+                        bIsProcessImgOver = true;
                         return null;
                     }
 
@@ -266,6 +267,8 @@ namespace CamScan
             catch (Exception ex)
             {
                 LogHelper.WriteLog("设置图像处理出错:"+ex.Message);
+                bIsProcessImgOver = true;
+                return null;
             }
 
             LogHelper.WriteLog("获取文件并保存图像");
@@ -597,7 +600,7 @@ namespace CamScan
                     string strPath1 = string.Empty;
                     foreach (string s in listFilePath)
                     {
-                        strPath1 += s;
+                        strPath1 += " \"" + s + "\"";
                     }
 
                     string sCurPath = AppDomain.CurrentDomain.BaseDirectory;
@@ -607,8 +610,8 @@ namespace CamScan
                     // TryGetSoftwarePath returns an empty string when Outlook is not found.
                     if (sPath != "")
                     {
-                        // The path goes to Outlook wrapped as /a "<path>".
-                        strPath1 = "/a \"" + strPath1 + "\"";
+                        // The paths go to Outlook after /a, each in quotes: /a "<path1>" "<path2>".
+                        strPath1 = "/a" + strPath1;
                         API.ShellExecute(IntPtr.Zero, "open", sPath, strPath1, sCurPath, ShowCommands.SW_SHOWNORMAL);
                     }
                     else
@@ -754,9 +757,13 @@ namespace CamScan
                             }));
 
                             // The thread aborts itself as its last step, after the list is updated
-                            // and the tooltip is hidden.
-                            _threadWordExcel.Abort();
-                            _threadWordExcel = null;
+                            // and the tooltip is hidden. A newer Word thread in the field is left
+                            // running.
+                            if (_threadWordExcel == Thread.CurrentThread)
+                            {
+                                _threadWordExcel.Abort();
+                                _threadWordExcel = null;
+                            }
                         });
                         _threadWordExcel.Start();
                     }
@@ -772,10 +779,9 @@ namespace CamScan
                     }
                     break;
                 case 7://OCR重命名 单张图片
-                    bool bfile = true;
-
                     for (int i = 0; i < listFilePath.Count; i++)
                     {
+                        bool bfile = true;
                         string orcTitle = OCRTitle(listFilePath[i]);
                         if (orcTitle != "")
                         {
@@ -783,12 +789,13 @@ namespace CamScan
                             orcTitle = orcTitle.Replace('O', '0');
                             // The new name is the OCR text in the same folder with the same
                             // extension, and 'O' is replaced by '0', e.g. "AB1O2.jpg" becomes
-                            // "AB102.jpg". An existing file of that name is overwritten.
+                            // "AB102.jpg". An existing file of that name is kept, and this image
+                            // keeps its own name.
                             string _strNewFilePath = Path.GetDirectoryName(listFilePath[i]) + "\\" + orcTitle + Path.GetExtension(listFilePath[i]);
 
                             try
                             {
-                                File.Copy(listFilePath[i], _strNewFilePath, true);
+                                File.Copy(listFilePath[i], _strNewFilePath, false);
                             }
                             catch (Exception)
                             {
@@ -802,7 +809,7 @@ namespace CamScan
 
                             for (int j = 0; j < _photos.Count; j++)
                             {
-                                if (_photos[j].Path == listFilePath[i] || _photos[j].Path.Equals(listFilePath[i]))
+                                if (bfile && (_photos[j].Path == listFilePath[i] || _photos[j].Path.Equals(listFilePath[i])))
                                 {
                                     Photo m_photo1 = new Photo(_strNewFilePath);
 
@@ -811,17 +818,17 @@ namespace CamScan
 
                                     _photos[j] = m_photo1;
                                 }
-                                // The original is deleted only if the copy succeeded. Once any
-                                // copy fails, bfile stays false for the rest of the list.
-                                if(bfile)
-                                { 
-                                    try
-                                    {
-                                        File.Delete(listFilePath[i]);
-                                    }
-                                    catch (Exception)
-                                    {
-                                    }
+                            }
+                            // The original is deleted only if its copy succeeded.
+                            if(bfile)
+                            { 
+                                try
+                                {
+                                    File.Delete(listFilePath[i]);
+                                }
+                                catch (Exception ex)
+                                {
+                                    LogHelper.WriteErrorLog("OCR重命名删除原图出错：" + ex.Message);
                                 }
                             }
                         }
@@ -850,9 +857,12 @@ namespace CamScan
                             }
 
 
-                            // Only the first file is renamed, and the original is kept. The
-                            // caller's list is changed in place to point at the copy.
-                            listFilePath[0] = _strNewFilePath;
+                            // Only the first file is renamed, and the original is kept. Once the
+                            // copy is made, the caller's list is changed in place to point at it.
+                            if (bfilepdf)
+                            {
+                                listFilePath[0] = _strNewFilePath;
+                            }
                         }
 
                     }

@@ -22,12 +22,12 @@ namespace CamScan
         /// </summary>
         public static bool ProcessorCallApplication(string strExe, string strParameters, bool bWait)
         {
-            Process pApp = new Process();
-            pApp = System.Diagnostics.Process.Start(strExe, strParameters);
-
-            if (bWait)
+            using (Process pApp = System.Diagnostics.Process.Start(strExe, strParameters))
             {
-                pApp.WaitForExit();
+                if (bWait)
+                {
+                    pApp.WaitForExit();
+                }
             }
 
             return true;
@@ -35,9 +35,9 @@ namespace CamScan
 
         public bool ProcessorCallApplication(string strExe, string strParameters, bool bWait, string strExeName)
         {
-            Process[] pr = Process.GetProcessesByName(strExe);
-            // Returns false without starting anything only when a process named strExe is already
-            // running.
+            Process[] pr = Process.GetProcessesByName(strExeName);
+            // Returns false without starting anything only when a process named strExeName is
+            // already running.
             if (pr.GetLength(0) > 0)
             {
                 return false;
@@ -47,6 +47,7 @@ namespace CamScan
             pApp.Exited += (sender, e) =>
             {
                 OnProcessorEnded();      
+                pApp.Dispose();
             };
             pApp.EnableRaisingEvents = true;
             // With no synchronizing object, Exited is raised on a thread-pool thread, so listeners
@@ -69,6 +70,7 @@ namespace CamScan
                 // A failed start still raises EventProcessorEnded, so listeners are notified
                 // whether or not the program ran.
                 OnProcessorEnded();            
+                pApp.Dispose();
             }
 
             return true;

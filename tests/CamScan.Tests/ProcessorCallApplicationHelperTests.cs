@@ -18,7 +18,8 @@ namespace CamScan.Tests
             helper.EventProcessorEnded += (s, e) => ended.Set();
             try
             {
-                Assert.True(helper.ProcessorCallApplication("/bin/sh", "-c \"echo done > " + outFile + "\"", true, "sh"));
+                // the name is one that no running process has
+                Assert.True(helper.ProcessorCallApplication("/bin/sh", "-c \"echo done > " + outFile + "\"", true, Path.GetFileNameWithoutExtension(outFile)));
                 Assert.True(File.Exists(outFile));
                 Assert.True(ended.WaitOne(5000));
             }
@@ -35,7 +36,9 @@ namespace CamScan.Tests
             bool ended = false;
             helper.EventProcessorEnded += (s, e) => ended = true;
 
-            Assert.False(helper.ProcessorCallApplication(Process.GetCurrentProcess().ProcessName, "", true, ""));
+            // a full path to the program, and the name its process runs under
+            string name = Process.GetCurrentProcess().ProcessName;
+            Assert.False(helper.ProcessorCallApplication(Path.Combine(Path.GetTempPath(), name), "", true, name));
             Assert.False(ended);
         }
     }
