@@ -35,7 +35,7 @@ namespace CamScan
 
                 if (ExeFilesEnable)
                 {
-                    requestURI += ExeFilesFilter;
+                    requestURI += (requestURI == "" ? "" : ",") + ExeFilesFilter;
                 }
 
                 return requestURI;

@@ -119,7 +119,9 @@ namespace CamScan
         private void image_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             this.bIsMouseDown = true;
-            nSelIndex_Move = nSelectIndex;
+            // The press reaches the image before the list selects its page, so the pressed page
+            // is taken from the image itself.
+            nSelIndex_Move = _photos.IndexOf((sender as FrameworkElement).DataContext as Photo);
         }
 
 
@@ -346,8 +348,9 @@ namespace CamScan
                 this.listBox.DataContext = null;
 
                 // Removal is by reference, so if the collection holds the same Photo more than
-                // once, the first occurrence goes.
+                // once, the first occurrence goes. No page is chosen afterwards.
                 _photos.Remove(p);
+                nSelectIndex = -1;
 
                 this.listBox.DataContext = this._photos;
             }
@@ -386,30 +389,37 @@ namespace CamScan
 
         private void buttonDelete_Click(object sender, RoutedEventArgs e)
         {
+            // A button click does not select its page, so the page of the button is selected
+            // first and the command acts on it.
+            listBox.SelectedItem = (sender as FrameworkElement).DataContext;
             Remove();
         }
 
 
         private void buttonLeft_Click(object sender, RoutedEventArgs e)
         {
+            listBox.SelectedItem = (sender as FrameworkElement).DataContext;
             ToLeft();
         }
 
 
         private void buttonRight_Click(object sender, RoutedEventArgs e)
         {
+            listBox.SelectedItem = (sender as FrameworkElement).DataContext;
             ToRight();
         }
 
 
         private void buttonEdit_Click(object sender, RoutedEventArgs e)
         {
+            listBox.SelectedItem = (sender as FrameworkElement).DataContext;
             Replace();
         }
 
 
         private void buttonRotate_Click(object sender, RoutedEventArgs e)
         {
+            listBox.SelectedItem = (sender as FrameworkElement).DataContext;
             Rotate();
         }
     }

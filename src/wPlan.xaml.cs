@@ -72,9 +72,9 @@ namespace CamScan
         }
         #region 添加
         /// <summary>
-        /// Copies the chosen preset files into PlanInfo, then rebuilds both lists and the panel
-        /// from disk. Checkbox changes made before the import are replaced by each file's
-        /// isSelected value.
+        /// Copies the chosen preset files into PlanInfo, then, when any was copied, rebuilds both
+        /// lists and the panel from disk. Checkbox changes made before the import are replaced by
+        /// each file's isSelected value.
         /// </summary>
         public void Add()
         {
@@ -88,18 +88,19 @@ namespace CamScan
             if (openFileDialog1.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 string[] strFileNames = openFileDialog1.FileNames;
+                bool bAdded = false;
                 for (int i = 0; i < strFileNames.Length; i++)
                 {
                     // Only the file name is kept, so every copy lands in PlanInfo under the
                     // application folder.
                     string fileName = AppDomain.CurrentDomain.BaseDirectory + "PlanInfo\\" + System.IO.Path.GetFileName(strFileNames[i]);
-                    // A name already in PlanInfo stops the whole batch. Files copied earlier in
-                    // the batch stay on disk, but the panel is not rebuilt.
+                    // A name already in PlanInfo stops the rest of the batch. Files copied earlier
+                    // in the batch stay on disk, and the panel is rebuilt with them.
                     if (File.Exists(fileName))//同名文件已存在
                     {
                         wMSG wmsg=new wMSG(Application.Current.Resources["string_wPlan_Add"] as string);
                         wmsg.ShowDialog();
-                        return;
+                        break;
                     }
                     // The outer catch covers files that cannot be loaded as XML, and its message
                     // appends the exception text.
@@ -109,39 +110,43 @@ namespace CamScan
                         myDoc.Load(strFileNames[i]);
                         try
                         {
-                            // Only the five elements have to exist. A missing one makes the
-                            // indexer return null, the call throws, and the inner catch rejects
-                            // the file. The returned booleans are not used.
+                            // Only the State, CapName and Icon elements have to exist. A missing
+                            // one makes the indexer return null, the call throws, and the inner
+                            // catch rejects the file. The returned booleans are not used.
                             myDoc.DocumentElement["State"].HasAttribute("nSelectedID");
                             myDoc.DocumentElement["CapName"].HasAttribute("CN");
                             myDoc.DocumentElement["Icon"].HasAttribute("path");
                             myDoc.DocumentElement["State"].HasAttribute("ID");
-                            myDoc.DocumentElement["Tray"].HasAttribute("isSelected");
+                            myDoc.DocumentElement["State"].HasAttribute("isSelected");
                             // Overwrite is false; the existence check above already rules out a
                             // clash.
                             File.Copy(strFileNames[i], fileName, false);
+                            bAdded = true;
                         }
                         catch (Exception)
                         {
                             wMSG wmsg=new wMSG(Application.Current.Resources["string_wPlan_AddError2"] as string);
                             wmsg.ShowDialog();
-                            return;
+                            break;
                         }
                     }
                     catch (Exception ex)
                     {
                         wMSG wmsg=new wMSG(Application.Current.Resources["string_wPlan_AddError"] as string + ex.Message);
                         wmsg.ShowDialog();
-                        return;
+                        break;
                     }
                 }
                 // Clear first, because ReadPlanXML appends to both lists and AddItem appends to
                 // the panel.
-                wp_plan.Children.Clear();
-                ListBTI.Clear();
-                SelBTI.Clear();
-                ReadPlanXML();
-                AddItem();
+                if (bAdded)
+                {
+                    wp_plan.Children.Clear();
+                    ListBTI.Clear();
+                    SelBTI.Clear();
+                    ReadPlanXML();
+                    AddItem();
+                }
             }
         }
         #endregion
@@ -165,7 +170,15 @@ namespace CamScan
                 bi.RI = new RcoInfo();
                 bi.IPI = new ImgProInfo();
                 XmlDocument myDoc = new XmlDocument();
-                myDoc.Load(f.FullName);
+                // A file that is not XML is left out, and the other presets still load.
+                try
+                {
+                    myDoc.Load(f.FullName);
+                }
+                catch (Exception)
+                {
+                    continue;
+                }
                 #region ID
                 try
                 {

@@ -22,7 +22,7 @@ namespace CamScan.Tests
             {
                 Assert.Equal(".jpg,.jpeg,.png,.gif,.bmp,.tif", ListFilesFilter.FilesFilter);
                 ListFilesFilter.ExeFilesEnable = true;
-                Assert.Equal(".jpg,.jpeg,.png,.gif,.bmp,.tif.docx,.pdf,.txt", ListFilesFilter.FilesFilter);
+                Assert.Equal(".jpg,.jpeg,.png,.gif,.bmp,.tif,.docx,.pdf,.txt", ListFilesFilter.FilesFilter);
                 ListFilesFilter.ImageEnable = false;
                 Assert.Equal(".docx,.pdf,.txt", ListFilesFilter.FilesFilter);
                 ListFilesFilter.ExeFilesEnable = false;

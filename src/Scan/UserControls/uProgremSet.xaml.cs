@@ -78,8 +78,8 @@ namespace Scan.UserControls
         /// </summary>
         public void SaveXML_Cust()
         {
-            // Any failure here, including a missing cfg\CamScan_cfg folder when saving, is
-            // swallowed, so no file is written and the save button still closes the window.
+            // Any failure here, including a missing cfg\CamScan_cfg folder when saving, writes no
+            // file and is shown in a message before the save button closes the window.
             try
             {
                 //写入生成的结果文件
@@ -219,8 +219,10 @@ namespace Scan.UserControls
                 doc.Save(path + @"\cfg\CamScan_cfg\LastSetting_CustomSave.xml");
                 Console.Write(doc.OuterXml);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                wMSG wmsg = new wMSG(ex.Message);
+                wmsg.ShowDialog();
             }
         }
     }
