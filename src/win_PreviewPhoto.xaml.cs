@@ -139,8 +139,17 @@ namespace CamScan
                         this.Visibility = Visibility.Hidden;
                         win_Tip wTip = new win_Tip(Application.Current.Resources["string_wMerge_tooltip_Capture_Error"] as string);//"拍攝異常");
                         wTip.Show();
-                        System.Threading.Thread.Sleep(2000);
-                        this.Close();
+                        // Closes two seconds later without blocking the UI thread, so the tip can
+                        // show.
+                        DispatcherTimer timerClose = new DispatcherTimer();
+                        timerClose.Interval = new TimeSpan(0, 0, 2);
+                        timerClose.Tick += new EventHandler(delegate(Object senderClose, EventArgs eClose)
+                        {
+                            timerClose.Stop();
+                            this.Close();
+                        });
+                        timerClose.Start();
+                        return;
 
                     }
 
@@ -156,6 +165,7 @@ namespace CamScan
                         myTimerShowImgFix.Interval = new TimeSpan(0, 0, 2);
                         myTimerShowImgFix.Tick += new EventHandler(delegate(Object senderFix, EventArgs eee)
                         {
+                            myTimerShowImgFix.Stop();
                             this.img_singlePreview.Source = null;
                             this.img_singlePreview2.Source = null;
                             this.Close();
@@ -370,7 +380,7 @@ namespace CamScan
                 {
                     // Opening fails while another process holds the file without read sharing, so
                     // null here means "not ready yet" to the retry loop.
-                    br = new BinaryReader(new FileStream(tmpPath, FileMode.Open));
+                    br = new BinaryReader(new FileStream(tmpPath, FileMode.Open, FileAccess.Read));
                 }
                 catch (System.Exception)
                 {
@@ -407,12 +417,15 @@ namespace CamScan
             this.Dispatcher.Invoke(new Action(() =>
             {
                 BitmapImage ImageBi = FilePathToBitmapImage(path);
-                // Keeps retrying until FilePathToBitmapImage returns an image. It returns null
-                // while the file cannot be opened, so this loop blocks the UI thread until the
-                // file opens.
+                // Retries while FilePathToBitmapImage returns null, which it does while the file
+                // cannot be opened. This blocks the UI thread, so after about 2 seconds
+                // (100 tries 20 ms apart) the preview is given up and the photo is not shown.
+                int nTry = 0;
                 while (ImageBi == null)
                 {
                     if (ImageBi != null) break;
+                    if (++nTry > 100) return;
+                    Thread.Sleep(20);
                     ImageBi = FilePathToBitmapImage(path);
                 }
                 // With bHighProfile the photo is shown on the 3D quad with a flip and can be
